@@ -1,0 +1,19 @@
+using UnityEngine;
+using Honeti;
+using UnityEngine.UI;
+using Lannerio.Util;
+
+public class ExchangePopup : CustomPopup
+{
+    public InputField mInputExchangeCode;
+    public Text mMsg;
+    /// <summary>
+    /// Both handlers have empty bodies, so the fields are not used.
+    /// </summary>
+    public void openWithCode(string code)
+    {
+    }
+    public void onExchange()
+    {
+    }
+}

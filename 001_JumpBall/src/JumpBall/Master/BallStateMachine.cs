@@ -1,0 +1,48 @@
+using UnityEngine;
+using AbstractFSM;
+
+namespace JumpBall.Master
+{
+    public class BallStateMachine : StatesManager
+    {
+        public State WaitForStartState = new State("StartGame");
+        public State MoveState = new State("Move") { };
+        public State UpState = new State("Up") { };
+        public State DownState = new State("Down");
+        public State FallStiffState = new State("FallStiff");
+        public State BeDamagedShiftingState = new State("BeDamagedShifting");
+        public State BeDamagedStiffState = new State("BeDamagedStiff");
+        public State DeadState = new State("Dead");
+
+        public BallStateMachine()
+        {
+            Init();
+        }
+
+        protected override State BuildTransitionsTable()
+        {
+            Transitions.Clear();
+
+            Transitions.Add(new Transition(WaitForStartState,   new StateEventArgs(BallStateEventArgs.StartGame), MoveState));
+            Transitions.Add(new Transition(MoveState,           new StateEventArgs(BallStateEventArgs.EndMove), UpState));
+            Transitions.Add(new Transition(MoveState,           new StateEventArgs(BallStateEventArgs.FallDead), DeadState));
+            Transitions.Add(new Transition(MoveState,           new StateEventArgs(BallStateEventArgs.BeDamaged), BeDamagedShiftingState));
+            Transitions.Add(new Transition(MoveState, new StateEventArgs(BallStateEventArgs.RequestReborn), DeadState));
+            Transitions.Add(new Transition(UpState,             new StateEventArgs(BallStateEventArgs.EndJump), DownState));
+            Transitions.Add(new Transition(DownState,           new StateEventArgs(BallStateEventArgs.FallToFlipTiles), FallStiffState));
+            Transitions.Add(new Transition(FallStiffState,      new StateEventArgs(BallStateEventArgs.FallEnd), MoveState));
+            Transitions.Add(new Transition(FallStiffState,      new StateEventArgs(BallStateEventArgs.FallDead), DeadState));
+			Transitions.Add(new Transition(FallStiffState,      new StateEventArgs(BallStateEventArgs.BeDamaged), BeDamagedShiftingState));
+            Transitions.Add(new Transition(FallStiffState, new StateEventArgs(BallStateEventArgs.RequestReborn), DeadState));
+            Transitions.Add(new Transition(BeDamagedShiftingState, new StateEventArgs(BallStateEventArgs.BeDamagedEnd), BeDamagedStiffState));
+            Transitions.Add(new Transition(BeDamagedShiftingState, new StateEventArgs(BallStateEventArgs.RequestReborn), DeadState));
+            Transitions.Add(new Transition(BeDamagedStiffState, new StateEventArgs(BallStateEventArgs.StiffEnd), MoveState));
+            Transitions.Add(new Transition(BeDamagedStiffState, new StateEventArgs(BallStateEventArgs.FallDead), DeadState));
+            Transitions.Add(new Transition(BeDamagedStiffState, new StateEventArgs(BallStateEventArgs.BeDamaged), BeDamagedShiftingState));
+            Transitions.Add(new Transition(BeDamagedStiffState, new StateEventArgs(BallStateEventArgs.RequestReborn), DeadState));
+			Transitions.Add(new Transition(DeadState,           new StateEventArgs(BallStateEventArgs.IsAlive),MoveState));
+
+            return WaitForStartState;
+        }
+    }
+}
