@@ -1,10 +1,8 @@
 using UnityEngine;
 using System.Collections;
 using JumpBall.MasterClientShare;
-using Utl.PropertySetter;
 
 using UnityEngine.UI;
-using ElnolinAPI3;
 
 /// <summary>
 /// Drives the off-screen arrow toward the local player's ball and the temporary spotlight that dims

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System;
 using AssetBundles;
 using Honeti;
-using com.talrevex.evtebex;
+using com.talrevex.mekuru;
 using JumpBall.Master;
 
 /// <summary>

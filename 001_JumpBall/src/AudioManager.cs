@@ -92,7 +92,7 @@ public class AudioManager : MonoBehaviour
     }
 
 
-    public void playGameAudioWithName(string audioName, bool oneShot)
+    public void playGameAudioWithName(string audioName, bool oneShot = true)
     {
 
         // A one-shot plays at once over whatever the game source is playing; otherwise the clip

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using ElnolinAPI3;
 
 /// <summary>
 /// Moves a menu element above a guide overlay and animates a pointing hand at it until the player
@@ -27,7 +26,7 @@ public class CanvasBeginnersGuide : MonoBehaviour {
     private string savedText;
 
     //特定顺序点击开始的头像，一定要加按钮
-    public void showBeginnersGuide(int num, GameObject obj, bool handSide)
+    public void showBeginnersGuide(int num, GameObject obj, bool handSide = false, bool isBeginners = false)
     {
         // When disable is set, no guide is shown.
         if (disable) {

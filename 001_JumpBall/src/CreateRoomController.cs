@@ -4,8 +4,7 @@ using System.IO;
 using System.Collections;
 using System.Collections.Generic;
 using Store;
-using Store.StoreSkinItems;
-using com.talrevex.evtebex;
+using com.talrevex.mekuru;
 
 /// <summary>
 /// Lobby screen controller for a private room; keeps the joined players and the players left over
@@ -436,7 +435,7 @@ public class CreateRoomController : MonoBehaviour {
 
 	public void checkSharePermissionCallback(SocialPlugin.Facebook.CheckPermissionAction.CheckPermissionState res)
 	{
-		if (SocialPlugin.Facebook.CheckPermissionAction.CheckPermissionState.ALLOW == res)
+		if (SocialPlugin.Facebook.CheckPermissionAction.CheckPermissionState.GRANTED == res)
 		{
 			string value = getShareText();
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using HutongGames.PlayMaker.Actions;
 using System;
 using JumpBall.MasterClientShare;
 using SocialPlugin.Facebook;

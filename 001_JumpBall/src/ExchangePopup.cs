@@ -1,7 +1,6 @@
 using UnityEngine;
 using Honeti;
 using UnityEngine.UI;
-using Lannerio.Util;
 
 public class ExchangePopup : CustomPopup
 {

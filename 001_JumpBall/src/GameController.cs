@@ -8,7 +8,7 @@ using System.Text;
 
 using JumpBall.MasterClientShare;
 
-using com.talrevex.evtebex;
+using com.talrevex.mekuru;
 using UnityEngine.Purchasing;
 
 using Honeti;
@@ -192,8 +192,8 @@ public class GameController : Photon.PunBehaviour {
 	}
 
     void Start() {
-        Debug.Log ("Selvaren Scene Loaded");
-        NetworkManager.Instance.fsmMain.SendEvent("Selvaren Scene Loaded");
+        Debug.Log ("Arvin Scene Loaded");
+        NetworkManager.Instance.fsmMain.SendEvent("Arvin Scene Loaded");
 
         if (skyBoxController != null) {
             Borodar.FarlandSkies.Core.Helpers.Singleton<Borodar.FarlandSkies.CloudyCrownPro.SkyboxController>.Instance.MoonSize = UnityEngine.Random.Range(0.2f, 1f);
@@ -1145,7 +1145,7 @@ public class GameController : Photon.PunBehaviour {
 
 		} else {
 			
-			if (GameUtils.UserRegion == UserRegion.Japan) {
+			if (GameUtils.UserRegion == GameUtils.UserRegionEnum.Japan) {
 				NativeShare.Share (string.Empty, EndMatchScreenCap.END_CAPTURE_PATH, null, string.Empty, "image/*", true, "Select sharing app");
 			} else {
 				NativeShare.Share (getShareText(), EndMatchScreenCap.END_CAPTURE_PATH, GlobalConfigManager.Instance.EndGameShareUrl, string.Empty, "image/*", true, "Select sharing app");

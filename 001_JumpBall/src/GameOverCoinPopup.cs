@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using Ads;
-using Lannerio.Util;
 using Debug = UnityEngine.Debug;
 
 

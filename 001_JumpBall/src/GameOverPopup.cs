@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using UnityEngine.UI;
 using Ads;
-using Lannerio.Util;
 using Debug = UnityEngine.Debug;
 
 /// <summary>

@@ -1,7 +1,3 @@
-using Stores;
-using Stores.DailyTasks;
-using Stores.LitJson;
-using Stores.MSDK;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
 using RenderHeads.Media.AVProVideo;
-using Lannerio.Util;
 
 /// <summary>
 /// Steps through guide videos using two MediaPlayers in turn: one plays while the other loads the

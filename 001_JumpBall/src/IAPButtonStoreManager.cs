@@ -5,7 +5,6 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI;
 
 using Store;
-using UI;
 
 /// <summary>
 /// Unity IAP store listener for the shop, created once at type load. Purchases, failures and

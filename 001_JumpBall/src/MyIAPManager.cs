@@ -3,7 +3,6 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI;
 
 using Store;
-using UI.CharacterSelection;
 
 /// <summary>
 /// Second standalone listener with the same catalog setup. It only logs purchase events and never

@@ -8,7 +8,7 @@ public class RandomNameGenerater
 
 	public RandomNameGenerater ()
 	{
-
+		LoadPlayerNameText ();
 	}
 
 	public static void LoadPlayerNameText ()

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using com.battlecry.mekuru;
+using com.talrevex.mekuru;
 using Honeti;
 using UnityEngine;
 using UnityEngine.UI;

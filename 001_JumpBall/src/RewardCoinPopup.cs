@@ -3,7 +3,6 @@ using Honeti;
 using UnityEngine;
 using UnityEngine.UI;
 using JumpBall.Http;
-using JumpBall.Http.Gold;
 using HutongGames.PlayMaker;
 
 public class RewardCoinPopup : CustomPopup

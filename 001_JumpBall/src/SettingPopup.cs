@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using com.talrevex.evtebex;
+using com.talrevex.mekuru;
 
 public class SettingPopup : CustomPopup
 {
@@ -69,7 +69,7 @@ public class SettingPopup : CustomPopup
         }
         UserId.text = uid + UserDao.Instance.UserId;
 
-		if (GameUtils.UserRegion == GameUtils.Region.IPV6) {
+		if (GameUtils.UserRegion == GameUtils.UserRegionEnum.IPV6) {
 			RegionBtn.GetComponent<ButtonClickTriggerListener>().setChildTextViwe(0);
 			RegionBtn.enabled = false;
 			Color c;

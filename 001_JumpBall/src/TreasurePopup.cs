@@ -1,7 +1,6 @@
 using System;
 using Honeti;
 using JumpBall.Http;
-using JumpBall.Http.Gold;
 using UnityEngine;
 using UnityEngine.UI;
 

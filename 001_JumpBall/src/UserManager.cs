@@ -3,17 +3,12 @@ using System.Collections;
 using System.Collections.Generic;
 using LitJson;
 using RestApi;
-using RestApi.iOS;
-using GameUnion;
 using Honeti;
-using USocial;
 using com.talrevex.mekuru;
 using UnityEngine.UI;
-using StoreKit;
 using cn.sharesdk.unity3d;
 using System;
 using SocialPlugin.Facebook;
-using SocialPlugin.UserGameCenter;
 using SocialPlugin.ShareSDK;
 
 public class UserManager : MonoBehaviour {
@@ -453,7 +448,7 @@ public class UserManager : MonoBehaviour {
         }
 
         var lang = LangController.Instance.getLangCode().ToString().ToLower();
-        var area = iOSMekuruPlugins.GetRegionCode();
+        var area = iOSEvtebexPlugins.GetRegionCode();
         var version = Application.version;
 
         var requestStr = string.Format("/notices/{0}/{1}/{2}/{3}/{4}", user_id, platform, lang, area, version);
@@ -530,6 +525,8 @@ public class UserManager : MonoBehaviour {
                 UserDao.Instance.JWTToken = data["jwt_token"].ValueAsString();
 
                 UserManager.Instance.saveLocalInputName(UserDao.Instance.UserName);
+                // A new user picks a nickname, which replaces the server's default name.
+                PopupsManager.Instance.OpenYourNamePopup((nick, token) => { saveLocalInputName(nick); CartoonMenuController.sName = nick; UpdateUserName(nick); });
             }
             OnInitRequestCompleted();
         }
@@ -632,7 +629,7 @@ public class UserManager : MonoBehaviour {
         var isServerSelected = PlayerPrefs.GetInt("uServerAddressSet", 0);
         if (isServerSelected == 0)
         {
-            if (GameUtils.UserRegion == RegionType.Unknown)
+            if (GameUtils.UserRegion == GameUtils.UserRegionEnum.Unknown)
             {
                 RegionPopup.ChoseRegion(0);
                 UserManager.Instance.JudgeRegion();
@@ -1465,7 +1462,7 @@ public class UserManager : MonoBehaviour {
             userManagerRequestCompleted = true;
             string regionPlatform = "UNKNOWN";
             regionPlatform = "android";
-            UpdateUserInfo(null, null, LangController.Instance.getLangCode().ToString(), iOSMekuruPlugins.GetRegionCode(), iOSMekuruPlugins.GetPinpointEndpointId(), regionPlatform);
+            UpdateUserInfo(null, null, LangController.Instance.getLangCode().ToString(), iOSEvtebexPlugins.GetRegionCode(), iOSEvtebexPlugins.GetPinpointEndpointId(), regionPlatform);
         }
     }
     public void resetPhase() {

@@ -1,8 +1,6 @@
 using System;
 using Honeti;
 using JumpBall.Http;
-using JumpBall.Http.Game;
-using JumpBall.Http.MemberCenter;
 using JumpBall.Http.User;
 using UnityEngine;
 using UnityEngine.UI;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Security.Cryptography;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 using UnityEngine;
 
@@ -36,7 +37,7 @@ namespace Facebook.Unity
         internal ResultBase(Dictionary<string, object> body, string error)
         {
             ResultDictionary = body;
-            RawResult = JsonSerializer.Serialize(body);
+            RawResult = JsonSerializer.Serialize(body, new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
             Error = error;
         }
     }

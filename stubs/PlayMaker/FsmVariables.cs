@@ -35,5 +35,3 @@ namespace HutongGames.PlayMaker
         }
     }
 }
-
-namespace HutongGames.PlayMaker.Actions { }

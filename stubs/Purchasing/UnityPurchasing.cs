@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 
 namespace UnityEngine.Purchasing
@@ -187,6 +188,7 @@ namespace UnityEngine.Purchasing
     {
         static readonly Dictionary<string, int> paid = new Dictionary<string, int>();
         static int transactionCounter;
+        static readonly JsonSerializerOptions Json = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
         /// <summary>Test-only: lets the next purchase of this product id succeed.</summary>
         public static void MarkPaid(string productId)
@@ -224,10 +226,10 @@ namespace UnityEngine.Purchasing
             }
             string tid = "standin-" + DateTime.UtcNow.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture) + "-" + (++transactionCounter);
             string payload = JsonSerializer.Serialize(new Dictionary<string, string> {
-                { "product_id", product.definition.storeSpecificId }, { "transaction_id", tid } });
+                { "product_id", product.definition.storeSpecificId }, { "transaction_id", tid } }, Json);
             product.transactionID = tid;
             product.receipt = JsonSerializer.Serialize(new Dictionary<string, string> {
-                { "Store", "StandInStore" }, { "TransactionID", tid }, { "Payload", payload } });
+                { "Store", "StandInStore" }, { "TransactionID", tid }, { "Payload", payload } }, Json);
             Debug.Log("[Unity IAP stand-in] purchase of " + productId + " paid (marked by a test), transaction " + tid);
             listener.ProcessPurchase(new PurchaseEventArgs(product));
         }

@@ -32,7 +32,12 @@ namespace Borodar.FarlandSkies.CloudyCrownPro
         {
             get
             {
-                if (moonLight == null) moonLight = new GameObject("MoonLight").AddComponent<Light>();
+                if (moonLight == null)
+                {
+                    var go = new GameObject("MoonLight");
+                    go.transform.SetParent(transform, false);
+                    moonLight = go.AddComponent<Light>();
+                }
                 return moonLight;
             }
         }

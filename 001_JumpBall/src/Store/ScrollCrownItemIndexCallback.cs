@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Honeti;
-using Util;
-using Stores;
 using UnityEngine.Purchasing;
 using Ads;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Crown;
 using System.Collections;
 using System;
 using UnityEngine.Purchasing;
@@ -78,10 +77,10 @@ public class StoreSkinController : MonoBehaviour {
         tabBtns [3].onClick.AddListener(() => {onSwitchTab(3);});
 
 		string curScene = SceneManager.GetActiveScene().name;
-		IS_GAME_SCENE = curScene == "Selvaren";
+		IS_GAME_SCENE = curScene == "Arvin";
 		if (IS_GAME_SCENE) {
 			RectTransform tabContainerRT = mTabContainer.gameObject.GetComponent<RectTransform> ();
-			// In the "Selvaren" scene the fourth tab is hidden. The container shrinks by one full
+			// In the "Arvin" scene the fourth tab is hidden. The container shrinks by one full
 			// tab width (2 * 56.75 = 113.5), and each button moves right by a half width so the
 			// three remaining tabs stay centred.
 			tabContainerRT.sizeDelta =new Vector2(tabContainerRT.sizeDelta.x-2*TAB_HALF_WIDTH,tabContainerRT.sizeDelta.y);
@@ -858,7 +857,7 @@ public class StoreSkinController : MonoBehaviour {
 
     public void onScrollToGms(bool toGemsItem = true) {
         // The game scene has no crown tab, so there is nothing to scroll to.
-        if(SceneManager.GetActiveScene().name == "Selvaren") {
+        if(SceneManager.GetActiveScene().name == "Arvin") {
             return;
         }
         // The crown list is empty until the store has loaded, so the store is loaded first.

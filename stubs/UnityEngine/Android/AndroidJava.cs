@@ -13,7 +13,6 @@ namespace UnityEngine
             Debug.Log("[AndroidJNI absent] new " + className + "(" + Join(args) + ")");
         }
 
-        public void Call(string methodName, params object[] args) => Log(methodName, args);
         public void CallStatic(string methodName, params object[] args) => Log(methodName, args);
         public IntPtr GetRawClass() => IntPtr.Zero;
         public IntPtr GetRawObject() => IntPtr.Zero;
@@ -31,7 +30,9 @@ namespace UnityEngine
         public AndroidJavaClass(string className) : base(className) { }
     }
 
+#pragma warning disable CS8981 // Unity's own lower-case name
     public struct jvalue { }
+#pragma warning restore CS8981
 
     public static class AndroidJNIHelper
     {

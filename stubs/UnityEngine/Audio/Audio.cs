@@ -1,4 +1,4 @@
-// Stand-in for Unity audio (AudioSource, AudioClip): nothing is heard; a source plays for its clip's length of simulated time.
+// Stand-in for Unity audio (AudioSource, AudioClip): nothing is heard; a source plays for its clip's length of simulated time (a placeholder clip lasts 1 s).
 using System;
 
 namespace UnityEngine

@@ -30,20 +30,20 @@ namespace JumpBall.Tests.SimpleWWW
             Url = "http://127.0.0.1:" + port + "/";
             _listener.Prefixes.Add(Url);
             _listener.Start();
-            Task.Run(Serve);
+            System.Threading.Tasks.Task.Run(Serve);
         }
 
-        async Task Serve()
+        async System.Threading.Tasks.Task Serve()
         {
             while (_listener.IsListening)
             {
                 HttpListenerContext ctx;
                 try { ctx = await _listener.GetContextAsync(); } catch { return; }
-                _ = Task.Run(() => Answer(ctx));
+                _ = System.Threading.Tasks.Task.Run(() => Answer(ctx));
             }
         }
 
-        async Task Answer(HttpListenerContext ctx)
+        async System.Threading.Tasks.Task Answer(HttpListenerContext ctx)
         {
             var req = ctx.Request; var res = ctx.Response;
             byte[] body;
@@ -57,7 +57,7 @@ namespace JumpBall.Tests.SimpleWWW
                     body = Encoding.UTF8.GetBytes(req.HttpMethod + " " + req.RawUrl + "\n" + req.ContentType + "\n" + sent);
                     break;
                 case "/hang":
-                    try { await Task.Delay(Timeout.Infinite, _stop.Token); } catch { }
+                    try { await System.Threading.Tasks.Task.Delay(Timeout.Infinite, _stop.Token); } catch { }
                     return;
                 default: res.StatusCode = 404; body = Encoding.UTF8.GetBytes("no"); break;
             }

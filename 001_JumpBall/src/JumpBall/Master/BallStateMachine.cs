@@ -14,6 +14,18 @@ namespace JumpBall.Master
         public State BeDamagedStiffState = new State("BeDamagedStiff");
         public State DeadState = new State("Dead");
 
+        public const int EVENT_START_GAME = BallStateEventArgs.StartGame;
+        public const int CHANGE_TO_JUMP_PRESSED = BallStateEventArgs.EndMove;
+        public const int CHANGE_TO_JUMPING = BallStateEventArgs.EndJump;
+        public const int CHANGE_TO_BEFORE_FALLING = BallStateEventArgs.FallToFlipTiles;
+        public const int CAN_JUMP_NOW_AFTER_STIFFEN = BallStateEventArgs.FallEnd;
+        public const int EVENT_FALL_DIE = BallStateEventArgs.FallDead;
+        public const int EVENT_CHANGE_TO_DEAD = BallStateEventArgs.RequestReborn;
+        public const int ON_BE_DAMAGED = BallStateEventArgs.BeDamaged;
+        public const int STIFFEN = BallStateEventArgs.BeDamagedEnd;
+        public const int CAN_BE_ATTACK_AFTER_STIFFEN = BallStateEventArgs.StiffEnd;
+        public const int REBORN = BallStateEventArgs.IsAlive;
+
         public BallStateMachine()
         {
             Init();

@@ -251,6 +251,8 @@ namespace JumpBall.Master
 			GameMode = gameMode;
 			if (gameMode == GameMode.Endless) {
 				GameLogic = new ClientEndlessGameLogic (Plugin);
+			} else {
+				GameLogic = new ClientGuideGameLogic (Plugin);
 			}
 		}
 

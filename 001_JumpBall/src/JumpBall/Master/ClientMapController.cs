@@ -1,4 +1,3 @@
-using Assets.Scripts.Shares;
 using JumpBall.MasterClientShare;
 using System;
 using System.Collections.Generic;

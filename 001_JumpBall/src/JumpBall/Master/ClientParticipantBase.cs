@@ -5,10 +5,7 @@ using System.Linq;
 using UnityEngine;
 
 using JumpBall.MasterClientShare;
-using JumpBall.MasterClientShare.UserCommand;
-using JumpBall.Data;
 using JumpBall.Utils;
-using JumpBall.UI;
 
 namespace JumpBall.Master
 {

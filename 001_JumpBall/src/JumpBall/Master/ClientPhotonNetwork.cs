@@ -9,6 +9,14 @@ namespace JumpBall.Master
 
         }
 
+        /// <summary>
+        /// Photon views in an instantiated prefab, by the role of the room it is made for.
+        /// </summary>
+        public static class RoleRoomTypeEnum
+        {
+            public const int BIG_ROOM_HOST = 1;
+        }
+
 
         public int[] InstantiateSceneObject(
           string prefabName,

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
-using com.talrevex.evtebex;
+using com.talrevex.mekuru;
 using JumpBall.MasterClientShare;
 
 namespace JumpBall.Master

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using JumpBall.Utils;
+using JumpBall.Master.AI;
 
 namespace JumpBall.Master
 {

@@ -172,7 +172,7 @@ namespace SocialPlugin.ShareSDK
 		/// <summary>
 		/// Local data is cleared and true is reported without waiting on CancelAuthorize.
 		/// </summary>
-		public void onLogout(cn.sharesdk.unity3d.ShareSDK ssdk, PlatformType type, Action<bool> callback) {
+		public void onLogout(cn.sharesdk.unity3d.ShareSDK ssdk, PlatformType type, Action<bool> callback = null) {
 			ssdk.CancelAuthorize (type);
 			clearLocalData (type);
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 
-using ArabicSupport;
 using TwitterKit.Unity;
 
 namespace SocialPlugin.TwitterSDK

@@ -1,6 +1,5 @@
 using TwitterKit.Unity;
 
-using ArabicSupport;
 
 namespace SocialPlugin.TwitterSDK
 {

@@ -95,6 +95,54 @@ namespace JumpBall.Master.AI
 				}
 			}
 		
+			/// <summary>
+			/// Picks the tile within radius to jump on for farming: a landing flips it and its four
+			/// arms of length d, so the tile whose cross (d = 1..radius) turns the most tiles not of
+			/// the bot's color wins, then the shortest arm that reaches that count, then the nearest
+			/// tile. Returns false when no cross would turn any tile.
+			/// </summary>
+			public bool GetFarmJumpTile (int radius, out Vector2 target, out int needAttackDistance)
+			{
+				target = Vector2.zero;
+				needAttackDistance = 0;
+				int bestCount = 0;
+				float bestDistance = float.MaxValue;
+				Vector2 start = new Vector2 (ClientAIParticipant.Position.x, ClientAIParticipant.Position.z);
+
+				Plugin.ClientGameController.ClientMapController.GetNearByTiles (nearByTiles, ClientAIParticipant.Position, radius);
+
+				foreach (ClientTileController _tile in nearByTiles)
+				{
+					Vector2 _tilePosition = new Vector2 (_tile.Position.x, _tile.Position.z);
+					float _tileDistance = Vector2.Distance (_tilePosition, start);
+					int count = _tile.Color != ClientAIParticipant.Color ? 1 : 0;
+					ClientTileController[] arms = { _tile, _tile, _tile, _tile };
+					for (int d = 1; d <= radius; d++)
+					{
+						arms [0] = arms [0] == null ? null : arms [0].RightTile;
+						arms [1] = arms [1] == null ? null : arms [1].UpTile;
+						arms [2] = arms [2] == null ? null : arms [2].LeftTile;
+						arms [3] = arms [3] == null ? null : arms [3].DownTile;
+						foreach (ClientTileController arm in arms)
+						{
+							if (arm != null && arm.Color != ClientAIParticipant.Color)
+							{
+								count++;
+							}
+						}
+						if (count > bestCount || (count == bestCount && count > 0 && (d < needAttackDistance || (d == needAttackDistance && _tileDistance < bestDistance))))
+						{
+							bestCount = count;
+							bestDistance = _tileDistance;
+							needAttackDistance = d;
+							target = _tilePosition;
+						}
+					}
+				}
+
+				return bestCount > 0;
+			}
+
 			// get the closest player to tile, search and expend (0,1,2,...radius), find one or none return.
 			public void GetClosestPlayerFromTile (ClientTileController tile, int radius, out ClientParticipantBase closestPlayer, out float distance )
 			{

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using JumpBall.Master.AI;
-using Constants;
 
 namespace JumpBall.Master.AI
 {

@@ -1,0 +1,7 @@
+/// <summary>
+/// Match logic that is reset before each match.
+/// </summary>
+public interface NetworkInterface
+{
+    void Init();
+}
