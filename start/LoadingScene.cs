@@ -1,0 +1,9 @@
+namespace Start
+{
+    public static class LoadingScene
+    {
+        public static void Register()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Start
+{
+    public static class MenuScene
+    {
+        public static void Register()
+        {
+        }
+    }
+}
