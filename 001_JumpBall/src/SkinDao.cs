@@ -258,8 +258,7 @@ public class SkinDao
 						UnityEngine.PlayerPrefs.SetString (CartoonMenuController.PREFS_MYC_TILE_KEY, d2.Id);
 					}
 				} else {
-					// Tile ownership goes through the same hasOwnedSkin check as skins.
-					if (UserDao.Instance.hasOwnedSkin (tileId) || UserDao.Instance.GetOwnedItemType(tileId) == OwnedItemType.RentTimeLimit) {
+					if (UserDao.Instance.hasOwnedTile (tileId) || UserDao.Instance.GetOwnedItemType(tileId) == OwnedItemType.RentTimeLimit) {
 						if (d2.Id.Equals (tileId)) {
 							d2.Cur = true;
 							hasCur = true;
