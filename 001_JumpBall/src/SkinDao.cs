@@ -258,7 +258,8 @@ public class SkinDao
 						UnityEngine.PlayerPrefs.SetString (CartoonMenuController.PREFS_MYC_TILE_KEY, d2.Id);
 					}
 				} else {
-					if (UserDao.Instance.hasOwnedTile (tileId) || UserDao.Instance.GetOwnedItemType(tileId) == OwnedItemType.RentTimeLimit) {
+					// Tile ownership goes through the same hasOwnedSkin check as skins.
+					if (UserDao.Instance.hasOwnedSkin (tileId) || UserDao.Instance.GetOwnedItemType(tileId) == OwnedItemType.RentTimeLimit) {
 						if (d2.Id.Equals (tileId)) {
 							d2.Cur = true;
 							hasCur = true;
