@@ -228,6 +228,7 @@ public class AssetLoader : MonoBehaviour
 
         if (null != LoadingManagerFill.Instance)
         {
+            LoadingManagerFill.Instance.UpdateTheme();
             LoadingManagerFill.Instance.UpdateLoadingDescKey("LOAD_DOWNLOAD");
         }
 

@@ -71,6 +71,12 @@ public class CartoonMenuController : MonoBehaviour
         {
             sName = UserDao.Instance.UserName;
         }
+        // Back from the first (guide) game: the beginner flow moves on to its newbie chest.
+        if (UserManager.Instance.backFromFirstGame)
+        {
+            UserManager.Instance.backFromFirstGame = false;
+            UserManager.Instance.PushBeginnersToNextPhase();
+        }
         updateMyCoins();
     }
 
@@ -109,6 +115,34 @@ public class CartoonMenuController : MonoBehaviour
         sARMode = false;
         sCreateAI = true;
         HeroDidPick(GameMode.Endless);
+    }
+
+    /// <summary>
+    /// vsBotBtn: the item picker on its AI difficulty panel; its play button starts the match against bots.
+    /// </summary>
+    public void VsBotBtnDidClicked()
+    {
+        CanvasUseItemController.instance.Show(OffLineUseItemCallBack, true);
+    }
+
+    /// <summary>
+    /// The AR panel (ARMenu), hidden until the AR button opens it.
+    /// </summary>
+    public ARMenu arMenu;
+
+    /// <summary>
+    /// The AR button: the next match is an AR one, nearby (LocalMultiPlayPair, online) or solo against bots;
+    /// the AR panel checks the permissions first and hides the main menu while it is open.
+    /// </summary>
+    public void OpenARMenu()
+    {
+        sEnterCreateRoom = false;
+        sEnterNamedRoom = false;
+        sCreateNamedRoom = false;
+        sARMode = true;
+        sCreateAI = true;
+        arMenu.gameObject.SetActive(true);
+        arMenu.ToggleMainMenuUIElements(false);
     }
 
     /// <summary>

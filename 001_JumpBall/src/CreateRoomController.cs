@@ -412,7 +412,7 @@ public class CreateRoomController : MonoBehaviour {
 		
 		SocialPlugin.Facebook.FBFeedShareEntry entry = new SocialPlugin.Facebook.FBFeedShareEntry(
 			SocialPlugin.Facebook.FBHelper.getInstance().getLocalUID()
-			, new System.Uri(RoomIdTXT.text)
+			, new System.Uri(getShareUrl())
 			, "JumpBall.io"
 			, ""
 			, getShareText()

@@ -4,7 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// One-time and repeating timers on the frame loop for the master's ServerPlugin. Each timer is a
-/// coroutine on a hidden object kept across scenes; the returned handle stops it.
+/// coroutine on a hidden object of the match scene, so leaving the match ends them; the returned
+/// handle stops it.
 /// </summary>
 public class CustomTimer : MonoBehaviour
 {
@@ -16,7 +17,6 @@ public class CustomTimer : MonoBehaviour
             if (instance == null)
             {
                 GameObject go = new GameObject("CustomTimer");
-                DontDestroyOnLoad(go);
                 instance = go.AddComponent<CustomTimer>();
             }
             return instance;

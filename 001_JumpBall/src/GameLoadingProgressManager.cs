@@ -17,7 +17,7 @@ public class GameLoadingProgressManager : MonoBehaviour
 	private bool _isReceiveAllColors;
 
     /// <summary>
-    /// Milliseconds, compared against Environment.TickCount differences.
+    /// Milliseconds, compared against differences of the engine's real-time clock.
     /// </summary>
     const int waitTime = 10000;
     int startNeedTime;
@@ -101,7 +101,7 @@ public class GameLoadingProgressManager : MonoBehaviour
         {
             GameController.Instance.GameLoadingController.SetLoadingPanelVisiblity(true);
             //start loading and waiting prev load 10s
-            int currentTicks = Environment.TickCount;
+            int currentTicks = (int)(Time.realtimeSinceStartup * 1000);
             int waitStartTime = currentTicks - NetworkManager.startTickCount;
             // Remaining wait at loading start, e.g. 3000 ms already elapsed gives 7000;
             // WaitForStart divides by it, so it is the 0% reference.
@@ -119,7 +119,7 @@ public class GameLoadingProgressManager : MonoBehaviour
 
     void WaitForStart()
     {
-        int currentTicks = Environment.TickCount;
+        int currentTicks = (int)(Time.realtimeSinceStartup * 1000);
         int waitStartTime = currentTicks - NetworkManager.startTickCount;
         int needWaitTime = waitTime - waitStartTime;
         // Polls every 0.05 s until 10 s have passed; with 7000 left of 7000 the bar is 0, with

@@ -10,7 +10,8 @@ namespace com.talrevex.mekuru
     {
         public enum UserRegionEnum { Unknown, China, GreaterChinaOutsideMainland, Global, Japan, IPV6 }
 
-        static UserRegionEnum userRegion = UserRegionEnum.Unknown;
+        // The region before a choice: a known one, so a first run asks the player (UserManager.SelectRegion).
+        static UserRegionEnum userRegion = UserRegionEnum.Global;
 
         /// <summary>
         /// Setting the region also picks the theme: Chinese regions get the "spring" UI, every other

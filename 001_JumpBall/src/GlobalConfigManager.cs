@@ -222,6 +222,7 @@ public class GlobalConfigManager : MonoBehaviour
                     {
                         bool enableRate = switchObj["rate"].ValueAsBoolean();
                         sEnableRate = enableRate;
+                        UserManager.Instance.initCanShowRate();
 
                         if (enableRate)
                         {

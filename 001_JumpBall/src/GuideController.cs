@@ -17,7 +17,6 @@ public class GuideController : MonoBehaviour
     void Awake()
     {
         Instance = this;
-        NeedGuide = PhotonNetwork.room != null && "guide".Equals(PhotonNetwork.room.CustomProperties["Mode"]);
 
         if (Fsm == null)
         {
@@ -28,6 +27,12 @@ public class GuideController : MonoBehaviour
         Fsm.AddTransition("Act1", "Next", "Act2");
         Fsm.AddTransition("Act2", "Next", "Act3");
         Fsm.AddTransition("Act3", "Next", "Done");
+    }
+
+    // The room is entered once the scene is loaded (NetworkManager's graph).
+    void OnJoinedRoom()
+    {
+        NeedGuide = "guide".Equals(PhotonNetwork.room.CustomProperties["Mode"]);
     }
 
     void Update()

@@ -46,6 +46,15 @@ public class LangController : MonoBehaviour
     }
 
     /// <summary>
+    /// The player's choice (LanguagePopup): saved, and applied to I18N's texts.
+    /// </summary>
+    public void setLangCode(LanguageCode code)
+    {
+        PlayerPrefs.SetString(PREFS_LANG_KEY, code.ToString());
+        I18N.instance.setLanguage(code);
+    }
+
+    /// <summary>
     /// The languages the language file holds, in its column order: row index to code. Read from
     /// the file's first row (key column, then one language code a column); empty until the file is
     /// loaded.

@@ -157,7 +157,7 @@ public class NetworkManager : PunBehaviour
     // Use this for initialization
     void Start() {
 
-        NetworkManager.startTickCount= System.Environment.TickCount;
+        NetworkManager.startTickCount= (int)(Time.realtimeSinceStartup * 1000);
 
         fsmMain.FsmVariables.GetFsmString("ServerVersionEnvironment").Value = ParametersManager.ServerVersion + "-PROD";
 

@@ -320,6 +320,7 @@ public class ParticipantBase : Photon.MonoBehaviour
             }
             gc.GameEndTime = gameEndTime;
             GameTopUIController.Instance.SetGameTimeUI(gameEndTime);
+            gc.mEventRepotController.setGameLeftTime(gameEndTime - PhotonNetwork.ServerTimestamp);
             GameTopUIController.Instance.UpdateLevelUI();
             GameTopUIController.Instance.UpdateExperienceUI();
             GameTopUIController.Instance.UpdateKillUI();

@@ -18,14 +18,17 @@ namespace JumpBall.Tests
     {
         public static string DataPath { get; private set; }
 
-        public static void Boot(bool secondRun = false)
+        /// <param name="beforeHost">Runs after the statics' reset, before the host starts (e.g. a server switch the first frame's requests must see).</param>
+        public static void Boot(bool secondRun = false, Action beforeHost = null)
         {
             Stop();
+            if (PhotonNetwork.room != null) PhotonNetwork.LeaveRoom();   // drops its queued RPCs (static readonly lists)
             ResetStatics();
             if (!secondRun || DataPath == null)
                 DataPath = Directory.CreateTempSubdirectory("jumpball-test-").FullName;
             Environment.SetEnvironmentVariable("UNITY_DATA_PATH", DataPath);
             Engine.Reset();
+            beforeHost?.Invoke();
             Start.Host.Boot();
         }
 
@@ -55,8 +58,24 @@ namespace JumpBall.Tests
                 if (type.ContainsGenericParameters || type.Namespace == "UnityEngine" || type.Namespace == "UnityEngine.SceneManagement") continue;
                 foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-                type.TypeInitializer?.Invoke(null, null);
+                if (type.TypeInitializer != null) RerunTypeInitializer(type);
             }
+        }
+
+        /// <summary>
+        /// The static initializer run again (TypeInitializer.Invoke does nothing on .NET 10), through a method that
+        /// calls it; static readonly fields keep the values they had, as the JIT may have taken them as constants.
+        /// </summary>
+        static void RerunTypeInitializer(Type type)
+        {
+            var keep = type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Where(f => f.IsInitOnly).ToArray();
+            var method = new System.Reflection.Emit.DynamicMethod("cctor", null, Type.EmptyTypes, type.Module, true);
+            var il = method.GetILGenerator();
+            var saved = keep.Select(f => { var l = il.DeclareLocal(f.FieldType); il.Emit(System.Reflection.Emit.OpCodes.Ldsfld, f); il.Emit(System.Reflection.Emit.OpCodes.Stloc, l); return l; }).ToArray();
+            il.Emit(System.Reflection.Emit.OpCodes.Call, type.TypeInitializer);
+            for (int i = 0; i < keep.Length; i++) { il.Emit(System.Reflection.Emit.OpCodes.Ldloc, saved[i]); il.Emit(System.Reflection.Emit.OpCodes.Stsfld, keep[i]); }
+            il.Emit(System.Reflection.Emit.OpCodes.Ret);
+            method.Invoke(null, null);
         }
     }
 }

@@ -2,7 +2,7 @@ namespace JumpBall.Master
 {
 	/// <summary>
 	/// The tutorial room ("Mode" = "guide"): players join and get colors as in Endless, but the
-	/// round has no clock, no join window and no bots.
+	/// round has no clock and no join window; its bots stand still and stay dead (ClientAIController).
 	/// </summary>
 	internal class ClientGuideGameLogic : ClientEndlessGameLogic
 	{
@@ -12,6 +12,7 @@ namespace JumpBall.Master
 
 		public override void GameStart ()
 		{
+			CreateAIs ();
 		}
 	}
 }

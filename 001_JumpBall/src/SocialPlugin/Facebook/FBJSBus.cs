@@ -50,7 +50,7 @@ namespace SocialPlugin.Facebook {
 
 			// The game user is updated only when a UID arrived; the menu login runs either way.
 			if (FBUid != null) {
-				UserManager.Instance.UpdateFB (AccessToken.CurrentAccessToken.TokenString, FBUid, false);
+				UserManager.Instance.UpdateFB (FBHelper.getInstance().getLocalToken(), FBUid, false);
 			}
 
 			CartoonMenuController.instance.onFBLogin ();
