@@ -2,7 +2,8 @@
 // registers the scenes and prefabs, loads the first scene and runs frames, taking a player's taps from
 // standard input, one a line:
 //   call Type.Method [args]   the public method on the active component of that type, as its button would
-//                             (Type[member=value].Method: the one whose public field or property has that value)
+//                             (Type[member=value].Method: the one whose public field or property has that value;
+//                             a static method needs no live component; "quoted args" keep their spaces)
 //   type ObjectName text      types into the InputField (or Text) on that object
 //   tap Path                  presses the Button on that active object (Root/Child/... or a name), for buttons wired in code
 //   wait seconds              runs frames for that much simulated time
@@ -12,6 +13,7 @@ using System;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -62,7 +64,7 @@ namespace Start
                     Engine.RunFrame();
                     break;
                 case "call":
-                    Call(parts[1], line.Split(' ', StringSplitOptions.RemoveEmptyEntries).Skip(2).ToArray());
+                    Call(parts[1], Regex.Matches(line, "\"[^\"]*\"|\\S+").Select(m => m.Value.Trim('"')).Skip(2).ToArray());
                     Engine.RunFrame();
                     break;
                 default: Console.WriteLine("start: unknown command " + parts[0]); break;
@@ -81,12 +83,12 @@ namespace Start
             string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
             var type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).FirstOrDefault(t => t != null)
                 ?? throw new Exception("no type " + typeName);
-            var component = (filter == null ? UnityEngine.Object.FindObjectOfType(type) : UnityEngine.Object.FindObjectsOfType(type).FirstOrDefault(c =>
-                    System.Convert.ToString((object)type.GetField(filter[0])?.GetValue(c) ?? type.GetProperty(filter[0])?.GetValue(c), CultureInfo.InvariantCulture) == filter[1]))
-                ?? throw new Exception("no active " + typeName + (filter == null ? "" : " with " + string.Join("=", filter)));
             var method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
                 .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length)
                 ?? throw new Exception("no method " + target + " taking " + args.Length + " arguments");
+            var component = method.IsStatic ? null : (filter == null ? UnityEngine.Object.FindObjectOfType(type) : UnityEngine.Object.FindObjectsOfType(type).FirstOrDefault(c =>
+                    System.Convert.ToString((object)type.GetField(filter[0])?.GetValue(c) ?? type.GetProperty(filter[0])?.GetValue(c), CultureInfo.InvariantCulture) == filter[1]))
+                ?? throw new Exception("no active " + typeName + (filter == null ? "" : " with " + string.Join("=", filter)));
             var ps = method.GetParameters();
             var values = ps.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
             return method.Invoke(method.IsStatic ? null : component, values);

@@ -49,10 +49,10 @@ namespace JumpBall.Tests.Rooms
         static void InArvin(string what) =>
             TestHost.RunUntil(() => GameController.Instance != null && PhotonNetwork.room != null, 60, what);
 
-        /// <summary>The friends-room button, then the popup's "create" button or the code typed and "join".</summary>
+        /// <summary>The menu's friends-room button, then the popup's "create" button, or the code typed and "join".</summary>
         static void RoomPopup(string code)
         {
-            TestHost.Tap("call PopupsManager.OpenInputGameCodePopup");
+            TestHost.Tap("tap RoomBtn");
             if (code == null) { TestHost.Tap("call InputGameCodePopup.CreateRoom"); return; }
             TestHost.Tap("type RoomCodeField " + code);
             TestHost.Tap("call InputGameCodePopup.ConfirmCheckRoomCode");
@@ -76,7 +76,7 @@ namespace JumpBall.Tests.Rooms
             TestHost.Tap("call CartoonMenuController.HeroDidPick Endless");
             InArvin("the online match");
             Assert.Contains("on receive OregonIp in select ip state", log.ToString());
-            Assert.False(string.IsNullOrEmpty(Conn("SelectedIP")));
+            Assert.Equal("127.0.0.1", Conn("SelectedIP"));
             Assert.False(Nm.isOfflineMode());
             Assert.False(PhotonNetwork.offlineMode);
             Assert.Equal("Arvin", SceneManager.GetActiveScene().name);
@@ -92,6 +92,7 @@ namespace JumpBall.Tests.Rooms
             string code = Lobby.RoomIdTXT.text;
             Assert.Matches("^[QWERTYUPASDFGHJKLZXCVBNM2-9]{5}5$", code);
             Assert.Equal(code, PhotonNetwork.room.Name);
+            Assert.Null(Find<LoadingPopup>());
             var me = Assert.Single(Cells());
             Assert.Equal(CartoonMenuController.sName, me.NickName.text);
             Assert.Equal(UserDao.Instance.UserName, me.UserName.text);
@@ -99,10 +100,10 @@ namespace JumpBall.Tests.Rooms
             Assert.True(Lobby.PlayBt.gameObject.activeSelf);
             Assert.EndsWith(" 1/15", Lobby.RoomNameTXT.text);
 
-            // Nickname typed and sent; the owned ink "2001" picked: colour 1.
+            // Nickname typed and sent; the owned ink "2001" picked in the colour picker: colour 1.
             TestHost.Tap("type NickTF Bouncer");
             TestHost.Tap("call GameController.SendNickNameChangedRPC");
-            TestHost.Tap("call CreateRoomController.ItemBtDidClicked");
+            TestHost.Tap("tap ItemBt");
             TestHost.Tap("call ItemController[itemId=2001].DidBeClicked");
             Engine.RunFrames(2);
             Assert.Equal("Bouncer", me.NickName.text);
@@ -112,12 +113,12 @@ namespace JumpBall.Tests.Rooms
 
             // Skin: the store opens over the lobby a second after the tap.
             Engine.RunFor(1.1f);
-            TestHost.Tap("call CreateRoomController.SkinBtDidClicked");
+            TestHost.Tap("tap SkinBt");
             Engine.RunFor(1.1f);
             Assert.True(Lobby.SkinObj.activeInHierarchy);
 
             // Start: the owner's command goes to the Photon server's plugin (not rebuilt: nobody answers here).
-            TestHost.Tap("call CreateRoomController.StartBtDidClicked");
+            TestHost.Tap("tap Arvin/Canvas_CreateRoom/PlayBt");
             Assert.True(Lobby.gameObject.activeInHierarchy);
         }
 
@@ -126,6 +127,7 @@ namespace JumpBall.Tests.Rooms
         {
             ToMenu();
             ToLobby("k7qxm4");
+            Assert.Contains("[game server] POST /photon-server/1.0/named-rooms/K7QXM4 -> 200", log.ToString());
             Assert.Equal("K7QXM4", Lobby.RoomIdTXT.text);
             Assert.Equal("K7QXM4", PhotonNetwork.room.Name);
             Assert.Single(Cells());
@@ -137,29 +139,32 @@ namespace JumpBall.Tests.Rooms
             ToMenu();
             ToLobby();
             string code = Lobby.RoomIdTXT.text;
-            TestHost.Tap("call CreateRoomController.CopyBtDidClicked");
-            Assert.Contains("[NativeShare stand-in] share body=\"", log.ToString());
+            TestHost.Tap("tap CopyBt");
             Assert.Contains("url=https://game.example/room?code=" + code, log.ToString());
-            TestHost.Tap("call CreateRoomController.OnShare");
-            TestHost.RunUntil(() => Object.FindObjectsOfType<LoadingPopup>().Any(p => p.gameObject.activeInHierarchy), 5, "the share result");
-            Engine.RunFor(2f);
-            Assert.DoesNotContain(Object.FindObjectsOfType<LoadingPopup>(), p => p.gameObject.activeInHierarchy);
+            TestHost.Tap("tap ShareBt");
+            Assert.Contains("[Facebook stand-in] ShareLink https://game.example/room?code=" + code, log.ToString());
+            TestHost.RunUntil(() => Find<LoadingPopup>() != null, 5, "the share result");
+            Engine.RunFor(2f);   // the result closes itself after 1.5 s
+            Assert.Null(Find<LoadingPopup>());
         }
 
+        /// <summary>The FSM's actions for a refused join and a lost connection (the local room is never full and never drops).</summary>
         [Fact]
         public void RoomFullAndDisconnect_ShowTheCodesAlerts()
         {
             ToMenu();
-            ToLobby();
-            // The FSM's answer to a full room: back to the menu, then the alert.
             TestHost.Tap("call NetworkManager.RoomIsFull");
             Engine.RunFor(1f);
-            Assert.NotNull(CartoonMenuController.instance);
-            Assert.NotNull(Find<AlertPopup>());
+            Assert.Contains(Find<AlertPopup>().GetComponentsInChildren<Text>(), t => t.text == Honeti.I18N.instance.getValue("^NET_M_ROM_FULL"));
             TestHost.Tap("call NetworkManager.ShowDisconnectDialog");
             Assert.Contains("[PlatformDialog stand-in] SubmitOnly: Network Disconnected. Reconnecting...", log.ToString());
-            TestHost.Tap("call NetworkManager.UpdateDisconnectedPop");
-            Assert.NotNull(Find<DisNetworkPopup>());
+            TestHost.Tap("call NetworkManager.UpdateDisconnectedPop");   // in the menu: the popup alone
+            TestHost.Tap("call DisNetworkPopup.Cancel");
+            ToLobby();
+            TestHost.Tap("call NetworkManager.UpdateDisconnectedPop");   // in a room: GameController's popup, whose close leaves
+            TestHost.Tap("call DisNetworkPopup.Cancel");
+            TestHost.RunUntil(() => CartoonMenuController.instance != null, 10, "the menu");
+            Assert.Null(PhotonNetwork.room);
         }
 
         [Fact]
@@ -177,10 +182,10 @@ namespace JumpBall.Tests.Rooms
             Assert.True(PhotonNetwork.isMasterClient);
         }
 
-        /// <summary>The AR button; the permissions as the absent iOS plugin would report them (by message to "ARMenu").</summary>
+        /// <summary>The menu's AR button; the permissions as the absent iOS plugin would report them (by message to "ARMenu").</summary>
         static ARMenu OpenAR(string camera, string location, string bluetooth = null)
         {
-            TestHost.Tap("call CartoonMenuController.OpenARMenu");
+            TestHost.Tap("tap ARBtn");
             var ar = ARMenu.Instance;
             Assert.Equal(9999f, ar.transform.localPosition.x);   // behind the loading popup until every check is back
             Assert.Equal(BluetoothLowEnergyState.UNSUPPORTED.ToString(), ar.textBluetoothStatus.text);
@@ -190,14 +195,20 @@ namespace JumpBall.Tests.Rooms
             return ar;
         }
 
+        /// <summary>
+        /// Denied devices: the panel shows them and "Go on" stays disabled. ARMenu's solo branch (Bluetooth or location not
+        /// ready) plays an offline AR match against bots; it shows the AR screen, which waits for ARKit's plane (absent).
+        /// </summary>
         [Fact]
-        public void ARMenu_DevicesDenied_GoOnStartsASoloARMatchAgainstBots()
+        public void ARMenu_DevicesDenied_PanelShowsThemAndTheSoloBranchStartsAnARMatch()
         {
             ToMenu();
             var ar = OpenAR("Denied", "Denied");
             Assert.Equal(0f, ar.transform.localPosition.x);
+            Assert.Equal("Denied", ar.textCameraStatus.text);
+            Assert.True(ar.cameraBtnController.mEnableButtonObj.activeSelf);
             Assert.False(ar.buttonGoOn.interactable);
-            Assert.False(ar.cameraBtnController.mFlagObj.activeSelf);
+            Assert.False(CartoonMenuController.instance.vsBotBtn.gameObject.activeInHierarchy);
             TestHost.Tap("call ARMenu.OnButtonGoOn");
             InArvin("the AR match");
             Assert.True(PhotonNetwork.offlineMode);
@@ -205,7 +216,7 @@ namespace JumpBall.Tests.Rooms
             Assert.True(Nm.isARMode);
             Assert.False(Nm.isLocalMultiPlay);
             Engine.RunFrames(2);
-            Assert.True(GameController.Instance.arKitManager.gameObject.activeInHierarchy);   // waits for ARKit's plane (absent here)
+            Assert.True(GameController.Instance.arKitManager.gameObject.activeInHierarchy);
         }
 
         [Fact]
@@ -216,9 +227,10 @@ namespace JumpBall.Tests.Rooms
             var pair = LocalMultiPlayPair.Instance;
             Assert.True(pair.gameObject.activeInHierarchy);
             Engine.RunFor(5.5f);
+            Assert.Equal("0", pair.textCountDown.text);
             Assert.Null(Find<DisNetworkPopup>());
             Engine.RunFor(1f);
-            Assert.Contains("requestRoomRegionCount==0", log.ToString());
+            Assert.Contains("requestRoomRegionCount==0", log.ToString());   // not even its own beacon: none can be sent here
             TestHost.Tap("call DisNetworkPopup.Cancel");
             Assert.False(pair.gameObject.activeInHierarchy);
             Assert.True(CartoonMenuController.instance.vsBotBtn.gameObject.activeInHierarchy);
@@ -232,8 +244,7 @@ namespace JumpBall.Tests.Rooms
             Engine.RunFor(2f);
             Nm.iBeaconManager.ReceivedBeacons.Add(new Beacon(IBeaconManager.iBeaconUUID, 4321, 65534));   // a device nearby, Oregon
             InArvin("the AR room");
-            Assert.Contains("RequestRoomName bodyStr {\"room_names\":[\"AR_4321_65534\"]}", log.ToString());
-            Assert.Equal("AR_4321_65534", CartoonMenuController.sRoomName);
+            Assert.Contains("[game server] POST /photon-server/1.0/ar-named-rooms -> 200", log.ToString());
             Assert.Equal("AR_4321_65534", PhotonNetwork.room.Name);
             Assert.False(PhotonNetwork.offlineMode);
             Assert.True(Nm.isLocalMultiPlay);
