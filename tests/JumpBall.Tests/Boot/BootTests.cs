@@ -17,7 +17,7 @@ namespace JumpBall.Tests.Boot
         readonly TextWriter console = Console.Out;
         readonly StringWriter log = new StringWriter();   // the game's output
 
-        public BootTests() { Console.SetOut(log); }
+        public BootTests() { Console.SetOut(TextWriter.Synchronized(log)); }
 
         public void Dispose()
         {

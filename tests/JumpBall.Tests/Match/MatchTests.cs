@@ -117,6 +117,7 @@ namespace JumpBall.Tests.Match
             PastStart();
             Assert.Equal("02:57", Text("TimeText"));
             var bots = Bots(2);
+            foreach (var bot in bots) bot.PickUpValue = 0;   // below the player's level, whatever they ate before
             ServerMe.PickUpValue = 9;
             Place(ServerMe, 0.5f, 0);
             Place(bots[0], 1.5f, 0);
@@ -126,7 +127,8 @@ namespace JumpBall.Tests.Match
             Assert.Equal(2, Me.KilledCount);
             Assert.Equal("2", Text("KillsText"));
             Assert.Equal("4", Text("LevelText"));
-            // The double-kill voice: played, or logged as missing from the audio bundle.
+            // The double-kill voice, queued behind the first kill's: played, or logged as missing from the audio bundle.
+            Engine.RunFor(1.5f);
             var voices = AudioManager.instance.GetComponents<AudioSource>().Select(a => a.clip?.name ?? "");
             Assert.Contains("002_double_kill_", string.Join(" ", voices) + log);
         }

@@ -23,7 +23,7 @@ namespace JumpBall.Tests.Rooms
         readonly StringWriter log = new StringWriter();
         readonly TextWriter console = Console.Out;
 
-        public RoomsTests() { Console.SetOut(log); }
+        public RoomsTests() { Console.SetOut(TextWriter.Synchronized(log)); }
 
         public void Dispose()
         {
