@@ -463,7 +463,7 @@ public class CreateRoomController : MonoBehaviour {
 		else
 		{
 			mShareLoadingPopup.CloseThisPopup();
-			// Any state other than ALLOW or ERROR asks for the publish permission again.
+			// Any state other than GRANTED or ERROR asks for the publish permission again.
 			SocialPlugin.Facebook.FBJSBus.OnFBJSRequestPermission("publish_actions");
 		}
 	}
