@@ -78,4 +78,25 @@ namespace JumpBall.Tests
             method.Invoke(null, null);
         }
     }
+
+    /// <summary>
+    /// A test of the game: the game's output captured in `log` (synchronized, since the server stand-in prints
+    /// from its own threads), and the game stopped after the test.
+    /// </summary>
+    public abstract class GameTest : IDisposable
+    {
+        readonly TextWriter console = Console.Out, writer;
+        protected readonly StringWriter log = new StringWriter();
+
+        /// <summary>The output so far, read under the writer's lock.</summary>
+        protected string Log { get { lock (writer) return log.ToString(); } }
+
+        protected GameTest() { Console.SetOut(writer = TextWriter.Synchronized(log)); }
+
+        public virtual void Dispose()
+        {
+            Console.SetOut(console);
+            TestHost.Stop();
+        }
+    }
 }

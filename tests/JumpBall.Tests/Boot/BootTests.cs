@@ -12,18 +12,12 @@ using Object = UnityEngine.Object;
 namespace JumpBall.Tests.Boot
 {
     /// <summary>The boot, from the splash to the main menu, through the Loading scene's builders and a player's taps.</summary>
-    public class BootTests : IDisposable
+    public class BootTests : GameTest
     {
-        readonly TextWriter console = Console.Out;
-        readonly StringWriter log = new StringWriter();   // the game's output
-
-        public BootTests() { Console.SetOut(TextWriter.Synchronized(log)); }
-
-        public void Dispose()
+        public override void Dispose()
         {
-            Console.SetOut(console);
             Environment.SetEnvironmentVariable("UNITY_APP_VERSION", null);
-            TestHost.Stop();
+            base.Dispose();
         }
 
         static T Find<T>() where T : Object { return Object.FindObjectOfType<T>(); }

@@ -11,19 +11,8 @@ using static JumpBall.Tests.Match.Match;
 namespace JumpBall.Tests.Match
 {
     /// <summary>The match's jobs, from the menu's play button, as the player's taps and touches drive them.</summary>
-    public class MatchTests : IDisposable
+    public class MatchTests : GameTest
     {
-        readonly StringWriter log = new StringWriter();
-        readonly TextWriter stdout = Console.Out;
-
-        public MatchTests() { Console.SetOut(TextWriter.Synchronized(log)); }
-
-        public void Dispose()
-        {
-            Console.SetOut(stdout);
-            TestHost.Stop();
-        }
-
         // The master starts the round on the first ready player, with bots named from name.txt that act for 180 s
         // (plus the freeze); then the results, and "back" to the menu.
         [Fact]

@@ -13,19 +13,8 @@ using Object = UnityEngine.Object;
 namespace JumpBall.Tests.Menu
 {
     /// <summary>The main menu's jobs, from the boot through the CartoonMenu scene's builder and a player's taps.</summary>
-    public class MenuTests : IDisposable
+    public class MenuTests : GameTest
     {
-        readonly TextWriter stdout = Console.Out;
-        readonly StringWriter log = new StringWriter();
-
-        public MenuTests() { Console.SetOut(TextWriter.Synchronized(log)); }
-
-        public void Dispose()
-        {
-            Console.SetOut(stdout);
-            TestHost.Stop();
-        }
-
         static T Find<T>() where T : Object { return Object.FindObjectOfType<T>(); }
         static CartoonMenuController Menu => CartoonMenuController.instance;
         static CanvasUseItemController Picker => CanvasUseItemController.instance;

@@ -18,19 +18,8 @@ namespace JumpBall.Tests.Rooms
     /// menu by the player's taps (the start's commands), through NetworkManager and its FSMs, the Photon stand-in's
     /// local room and the game-server stand-in.
     /// </summary>
-    public class RoomsTests : IDisposable
+    public class RoomsTests : GameTest
     {
-        readonly StringWriter log = new StringWriter();
-        readonly TextWriter console = Console.Out;
-
-        public RoomsTests() { Console.SetOut(TextWriter.Synchronized(log)); }
-
-        public void Dispose()
-        {
-            Console.SetOut(console);
-            TestHost.Stop();
-        }
-
         static NetworkManager Nm => NetworkManager.Instance;
         static CreateRoomController Lobby => CreateRoomController.instance;
         static string Conn(string name) => Nm.fsmConnect.FsmVariables.GetFsmString(name).Value;

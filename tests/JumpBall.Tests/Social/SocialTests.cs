@@ -16,26 +16,8 @@ namespace JumpBall.Tests.Social
     /// Sign-in, sharing, ads and analytics from the menu, as the player's taps start them: what the stand-ins print
     /// and what the server stand-in keeps.
     /// </summary>
-    public class SocialTests : IDisposable
+    public class SocialTests : GameTest
     {
-        readonly StringWriter buffer = new StringWriter();
-        readonly TextWriter writer, stdout = Console.Out;
-
-        /// <summary>The output (the server stand-in prints from its own threads).</summary>
-        string Log { get { lock (writer) return buffer.ToString(); } }
-
-        public SocialTests()
-        {
-            writer = TextWriter.Synchronized(buffer);
-            Console.SetOut(writer);
-        }
-
-        public void Dispose()
-        {
-            Console.SetOut(stdout);
-            TestHost.Stop();
-        }
-
         const string FbId = Facebook.Unity.FB.StandInUserId;
 
         /// <summary>A first run into the menu: a region and a nickname chosen.</summary>
