@@ -123,17 +123,21 @@ namespace Start
             return img;
         }
 
-        public static Text Txt(string name, Transform parent, string text)
+        public static Text Txt(string name, Transform parent, string text = null)
         {
             var t = Obj(name, parent, typeof(Text)).GetComponent<Text>();
-            t.text = text;
+            if (text != null) t.text = text;
             return t;
         }
 
-        /// <summary>A button with its label; onClick is wired only for scene objects (Instantiate drops listeners).</summary>
-        public static Button Btn(string name, Transform parent, string label = null, UnityAction onClick = null)
+        /// <summary>
+        /// A button with its label; onClick is wired only for scene objects (Instantiate drops listeners);
+        /// `pressListener` adds the game's ButtonClickTriggerListener, as the menu's and the store's buttons have.
+        /// </summary>
+        public static Button Btn(string name, Transform parent, string label = null, UnityAction onClick = null, bool pressListener = false)
         {
-            var b = Obj(name, parent, typeof(Image), typeof(Button)).GetComponent<Button>();
+            var b = (pressListener ? Obj(name, parent, typeof(Image), typeof(Button), typeof(ButtonClickTriggerListener))
+                : Obj(name, parent, typeof(Image), typeof(Button))).GetComponent<Button>();
             if (label != null) Txt("Text", b.transform, label);
             if (onClick != null) b.onClick.AddListener(onClick);
             return b;

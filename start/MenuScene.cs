@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using static Start.Ui;
 
 namespace Start
 {
@@ -190,21 +191,6 @@ namespace Start
 
         // Building blocks ------------------------------------------------------------------------
 
-        static GameObject Obj(string name, Transform parent, params Type[] components)
-        {
-            var go = new GameObject(name, components);
-            go.transform.SetParent(parent, false);
-            return go;
-        }
-
-        static Image Img(string name, Transform parent) { return Obj(name, parent, typeof(Image)).GetComponent<Image>(); }
-
-        static Text Txt(string name, Transform parent, string text)
-        {
-            var t = Obj(name, parent, typeof(Text)).GetComponent<Text>();
-            t.text = text;
-            return t;
-        }
 
         /// <summary>A label whose "^KEY" text I18N translates.</summary>
         static void Label(Transform parent, string key)
@@ -212,13 +198,7 @@ namespace Start
             Txt("Text", parent, key).gameObject.AddComponent<Honeti.I18NText>();
         }
 
-        static Button Btn(string name, Transform parent, UnityAction onClick = null)
-        {
-            var go = Obj(name, parent, typeof(Image), typeof(Button), typeof(ButtonClickTriggerListener));
-            var b = go.GetComponent<Button>();
-            if (onClick != null) b.onClick.AddListener(onClick);
-            return b;
-        }
+        static Button Btn(string name, Transform parent, UnityAction onClick = null) { return Ui.Btn(name, parent, null, onClick, true); }
 
         /// <summary>An FSM whose events (the code's names) each lead to a state of the same name.</summary>
         static PlayMakerFSM Fsm(GameObject go, string fsmName, params string[] events)

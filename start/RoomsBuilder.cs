@@ -4,6 +4,7 @@ using Store;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using static Start.Ui;
 
 namespace Start
 {
@@ -157,22 +158,6 @@ namespace Start
             return p;
         }
 
-        static GameObject Obj(string name, Transform parent, params Type[] components)
-        {
-            var go = new GameObject(name, components);
-            go.transform.SetParent(parent, false);
-            return go;
-        }
-
-        static Image Img(string name, Transform parent) { return Obj(name, parent, typeof(Image)).GetComponent<Image>(); }
-
-        static Text Txt(string name, Transform parent) { return Obj(name, parent, typeof(Text)).GetComponent<Text>(); }
-
-        static Button Btn(string name, Transform parent, UnityAction onClick)
-        {
-            var b = Obj(name, parent, typeof(Image), typeof(Button)).GetComponent<Button>();
-            if (onClick != null) b.onClick.AddListener(onClick);
-            return b;
-        }
+        static Button Btn(string name, Transform parent, UnityAction onClick) { return Ui.Btn(name, parent, null, onClick); }
     }
 }

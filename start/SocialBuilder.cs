@@ -6,6 +6,7 @@ using SocialPlugin.TwitterSDK;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using static Start.Ui;
 
 namespace Start
 {
@@ -41,21 +42,7 @@ namespace Start
         {
         }
 
-        static GameObject Obj(string name, Transform parent)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent, false);
-            return go;
-        }
-
-        static Button Btn(string name, Transform parent, UnityAction onClick)
-        {
-            var go = new GameObject(name, typeof(RectTransform), typeof(Image), typeof(Button));
-            go.transform.SetParent(parent, false);
-            var b = go.GetComponent<Button>();
-            b.onClick.AddListener(onClick);
-            return b;
-        }
+        static Button Btn(string name, Transform parent, UnityAction onClick) { return Ui.Btn(name, parent, null, onClick); }
     }
 
     /// <summary>

@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityStandardAssets.ImageEffects;
+using static Start.Ui;
 
 namespace Start
 {
@@ -230,13 +231,6 @@ namespace Start
         }
 
         // Building blocks ------------------------------------------------------------------------
-
-        static GameObject Obj(string name, Transform parent, params Type[] components)
-        {
-            var go = new GameObject(name, components);
-            if (parent != null) go.transform.SetParent(parent, false);
-            return go;
-        }
 
         /// <summary>A UI object (RectTransform).</summary>
         static GameObject Ui(string name, Transform parent, params Type[] components)
