@@ -115,18 +115,10 @@ namespace Start
             var go = Ui(name, null);
             var c = go.AddComponent<T>();
             Set(c, "mSkinName", Txt("Name", go.transform));
-            var buy = Btn("mSkinPurchase", go.transform);
-            Set(c, "mSkinPurchase", buy);
-            Set(c, "mPrice", Txt("Price", buy.transform));
-            var gems = Btn("mGemButton", go.transform);
-            Set(c, "mGemButton", gems);
-            Set(c, "mGemPrice", Txt("GemPrice", gems.transform));
-            var ad = Btn("mBtnAd", go.transform);
-            Set(c, "mBtnAd", ad);
-            Set(c, "mAdPrice", Txt("AdsToWatch", ad.transform));
-            var show = Btn("mBtnOnlyShow", go.transform);
-            Set(c, "mBtnOnlyShow", show);
-            Set(c, "mTextOnlyShow", Txt("OnlyShow", show.transform));
+            PriceButton(c, "mSkinPurchase", "mPrice", "Price");
+            PriceButton(c, "mGemButton", "mGemPrice", "GemPrice");
+            PriceButton(c, "mBtnAd", "mAdPrice", "AdsToWatch");
+            PriceButton(c, "mBtnOnlyShow", "mTextOnlyShow", "OnlyShow");
             var left = Txt("RentalLeft", go.transform);
             left.gameObject.SetActive(false);
             Set(c, "mExpireText", left);
@@ -144,6 +136,14 @@ namespace Start
             }
             go.AddComponent<NewGuideIndexController>().mBaseScrollIndexCallback = c;
             return Placeholders.Fill(go);
+        }
+
+        /// <summary>A cell's button (the field of that name) with the text it shows on it.</summary>
+        static void PriceButton(BaseScrollIndexCallback c, string buttonField, string textField, string textName)
+        {
+            var button = Btn(buttonField, c.transform);
+            Set(c, buttonField, button);
+            Set(c, textField, Txt(textName, button.transform));
         }
 
         static GameObject BuildCrownCell()
