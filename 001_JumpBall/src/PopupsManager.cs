@@ -172,6 +172,8 @@ public class PopupsManager : MonoBehaviour
 
     public void OpenPurchaseSyrupPopup(string syrupId, Action cancelAction, Action<string> purchasedAction, Action<int> purchasedNumAction)
     {
+        // The popup reads the item from the scene's store, which fills its lists only when opened.
+        Store.StoreSkinController.Instance.loadItems();
         Create(purchaseSyrupPopup).OpenWithData(syrupId, cancelAction, purchasedAction, purchasedNumAction);
     }
 

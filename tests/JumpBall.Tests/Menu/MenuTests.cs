@@ -50,11 +50,9 @@ namespace JumpBall.Tests.Menu
             Until(() => UserDao.Instance.getItemCount(itemId) == 0, "the item used up");
         }
 
-        /// <summary>The picker's purchase popup reads the store's item table, which the store fills when it opens.</summary>
-        static void OpenPickerAfterTheStore()
+        /// <summary>Vs bots, then the picker's item page, with no store opened in the scene before.</summary>
+        static void OpenPicker()
         {
-            TestHost.Tap("call CartoonMenuController.openStore");
-            TestHost.Tap("call Store.StoreSkinController.onBack");
             TestHost.Tap("tap vsBotBtn");
             TestHost.Tap("call CanvasUseItemController.SwitchUI 1");
         }
@@ -118,7 +116,7 @@ namespace JumpBall.Tests.Menu
             UserManager.Instance.BuyItem("2002", 1, null, UserManager.BuyMethod.gems);
             Until(() => UserDao.Instance.getItemCount("2002") == 1, "the gem ink");
             UseUp("2001");
-            OpenPickerAfterTheStore();
+            OpenPicker();
             Assert.Equal(new[] { "2000", "2002", "2001", "2003", "2004" },
                 Object.FindObjectsOfType<ItemController>().OrderBy(i => i.index).Select(i => i.itemId).ToArray());
 
@@ -142,7 +140,7 @@ namespace JumpBall.Tests.Menu
             ToMenu();
             CloseNotices();
             UseUp("2001");
-            OpenPickerAfterTheStore();
+            OpenPicker();
             StandInServer.FailPaths.Add("/users/" + UserDao.Instance.UserId + "/items");
             TestHost.Tap("call ItemController[itemId=2001].DidBeClicked");
             TestHost.Tap("call PurchaseSyrupPopup.PurchaseSyrup");
