@@ -175,6 +175,8 @@ namespace JumpBall.Tests.Match
             TestHost.RunUntil(() => Object.FindObjectOfType<EndMatchScreenCap>() != null, 3, "the capture view");
             TestHost.Tap("call NewGameOverPopup.onShare");
             Assert.True(File.Exists(EndMatchScreenCap.END_CAPTURE_PATH));
+            // The shared text: the rank, the kills and the pick-ups under their labels.
+            Assert.Contains("Rank: " + rank + ", Kills: " + Me.KilledCount + ", Pick-ups: " + Me.pickUpCount, log.ToString());
             TestHost.Tap("call NewGameOverPopup.onBack");
             TestHost.RunUntil(() => SceneManager.GetActiveScene().name == "CartoonMenu", 5, "the menu");
         }
