@@ -95,9 +95,13 @@ namespace Ads
         {
             string lastPlayTimestampStr = PlayerPrefs.GetString(CLR_AD_PLAY_TIMESTAMP, String.Empty);
             DateTime today5 = new DateTime(DateTime.Now.Year,DateTime.Now.Month,DateTime.Now.Day,5,0,0,0);
-            // DateTime.Parse uses the current culture, matching the DateTime.Now.ToString() that
-            // wrote the value on the same device.
-            DateTime lastPlayTimeStamp = String.IsNullOrEmpty(lastPlayTimestampStr) ? DateTime.MinValue : DateTime.Parse(lastPlayTimestampStr);
+            // DateTime.TryParse uses the current culture, matching the DateTime.Now.ToString() that
+            // wrote the value on the same device. A value that no longer parses counts as MinValue.
+            DateTime lastPlayTimeStamp;
+            if (String.IsNullOrEmpty(lastPlayTimestampStr) || !DateTime.TryParse(lastPlayTimestampStr, out lastPlayTimeStamp))
+            {
+                lastPlayTimeStamp = DateTime.MinValue;
+            }
             bool hasClearedAdsToday = PlayerPrefs.GetInt(CLRED_AD_PLAY_TIME_TODAY, 0) == 1;
 
             // If the last reset was on an earlier calendar date, the flag is cleared in storage.
