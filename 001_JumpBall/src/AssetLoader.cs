@@ -120,9 +120,9 @@ public class AssetLoader : MonoBehaviour
         progress = audioProgress * 0.3f + uiProgress * 0.7f;
     }
     /// <summary>
-    /// Loads every asset of type T from the bundle and stores each one under the name at the same
-    /// index in objNames. This relies on LoadAllAssetsAsync returning assets in the same order as
-    /// the name list. A count mismatch throws and stops the calling load chain.
+    /// Loads every asset of type T from the bundle, then loads each name in objNames from the
+    /// bundle by that name and stores the asset under it. A count mismatch throws and stops the
+    /// calling load chain.
     /// </summary>
     public IEnumerator GetAllAssetBundle<T>(LoadedAssetBundle loadedAssetBundle, List<string> objNames, Dictionary<string, T> dic) where T : class
     {
@@ -141,9 +141,9 @@ public class AssetLoader : MonoBehaviour
         DebugTime(string.Format("({0}):3", typeof(T)));
         for (int i = 0; i < objs.Length; ++i)
         {
-            UnityEngine.Object obj = objs[i];
-            T t = obj as T;
             string objName = objNames[i];
+            UnityEngine.Object obj = loadedAssetBundle.m_AssetBundle.LoadAsset(objName, typeof(T));
+            T t = obj as T;
             // Prefabs and audio are keyed by bare file name ("a/b/click.wav" -> "click"). Other
             // types keep the full path minus its extension.
             if (typeof(T) == typeof(GameObject) || typeof(T) == typeof(AudioClip))
