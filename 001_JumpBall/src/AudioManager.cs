@@ -26,7 +26,7 @@ public class AudioManager : MonoBehaviour
     static bool playMusic = true;
 
     /// <summary>
-    /// Static, so a second AudioManager in a later scene skips init and its queue lists stay null.
+    /// Static; a second AudioManager in a later scene still runs init for its own queue lists.
     /// </summary>
     static bool inited = false;
 
@@ -55,7 +55,7 @@ public class AudioManager : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        if (!inited)
+        if (!inited || gameClipsQueue == null)
         {
             init();
         }
