@@ -137,12 +137,12 @@ public class BoardDao
                 bool isDone = true;
                 for (int i = 0; i < wwwList.Count; i++)
                 {
-                    // The scan stops at the first unfinished request, so only requests before it
-                    // are cached this frame; finished ones are written again on later frames.
+                    // The scan skips unfinished requests and caches every finished one this frame;
+                    // finished ones are written again on later frames.
                     if (!wwwList[i].isDone)
                     {
                         isDone = false;
-                        break;
+                        continue;
                     }
                     if (!wwwList[i].isError)
                     {
