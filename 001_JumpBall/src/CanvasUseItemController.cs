@@ -546,12 +546,15 @@ public class CanvasUseItemController : MonoBehaviour
 			currentColorImage.sprite = AssetLoader.Instance.GetSprite(newItem.colorImagePath);
 
 			ItemEntry entry = SkinDao.Instance.IdToItemEntreisDic.ContainsKey(newItem.itemId) ? SkinDao.Instance.IdToItemEntreisDic [newItem.itemId] : null;
-			// A skill id of "0" means no skill; in that case the skill panel keeps its previous
-			// visibility and text.
+			// A skill id of "0" means no skill; in that case the skill panel is hidden.
 			if (entry != null && entry.Skills.Count > 0 && !entry.Skills [0].Id.Equals ("0"))
 			{
 				SkillEntry skill = entry.Skills [0];
 				visibleSkillUI(true, "UISprites/skills/skill" + skill.Id , skill.Name , skill.Desc);
+			}
+			else
+			{
+				visibleSkillUI(false);
 			}
 		} 
 	}
