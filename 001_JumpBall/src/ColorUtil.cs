@@ -3,9 +3,9 @@ public class ColorUtil
     public static string ColorToHexString(UnityEngine.Color color)
     {
         byte[] bytes = new byte[3];
-        bytes[0] = System.Convert.ToByte(color.r);
-        bytes[1] = System.Convert.ToByte(color.g);
-        bytes[2] = System.Convert.ToByte(color.b);
+        bytes[0] = System.Convert.ToByte(color.r * 255f);
+        bytes[1] = System.Convert.ToByte(color.g * 255f);
+        bytes[2] = System.Convert.ToByte(color.b * 255f);
 
         char[] hexArray = new char[bytes.Length * 2];
         for (int j = 0; j < bytes.Length; j++)
