@@ -43,8 +43,8 @@ public class DayTaskController : MonoBehaviour
     }
 
     /// <summary>
-    /// The button counts as cooling down whenever fewer than COOL_TIME seconds remain, which
-    /// includes the case with no saved expiry (0 remaining). The countdown text shows only once the
+    /// The button counts as cooling down while the saved expiry is still in the future, which
+    /// excludes the case with no saved expiry (0 remaining). The countdown text shows only once the
     /// request count reaches the limit.
     /// </summary>
     private void setUI()
@@ -58,7 +58,7 @@ public class DayTaskController : MonoBehaviour
 
 
         TimeSpan cooldown = mExpireDate - DateTime.Now;
-        isInCoolTime = (cooldown.TotalSeconds < COOL_TIME);
+        isInCoolTime = (cooldown.TotalSeconds > 0);
 
         mFreeGiftBtn.gameObject.SetActive(!isInCoolTime && shouldShow);
 
