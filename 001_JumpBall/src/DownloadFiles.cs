@@ -101,9 +101,9 @@ public class DownloadFiles : MonoBehaviour
             else
             {
                 Debug.LogErrorFormat("Download {0} Error", url);
-                // A failed download retries at once with no delay or limit, so an unreachable url
-                // keeps this coroutine, and any loader task waiting on it, running indefinitely.
-                yield return DownloadFileToPersistentPath(url, localPath, version);
+                // A failed download is logged and not retried here, so this coroutine, and any
+                // loader task waiting on it, still completes when the url is unreachable.
+                yield break;
             }
         }
     }
