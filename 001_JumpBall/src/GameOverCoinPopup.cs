@@ -45,6 +45,7 @@ public class GameOverCoinPopup : CustomPopup
         // player's rank; otherwise the whole ad area is hidden.
         if(ADSABController.getInstance().shouldShowRewardAd(RankController.Instance.GetMyRank()))
         {
+            activeAdsArea(true);
             disableILikeAdsBtn(false);
             DortevoReport.Send(EventTag.AD_REACH_LIMIT,  EventRepotController.getUnRelateGameReportDicBase());
         }else{
