@@ -34,8 +34,8 @@ public class GraphicMiniMapBackground : Graphic
 
     protected override void OnPopulateMesh(VertexHelper vh)
     {
-        // At a rate of about 1 the rect collapses, so nothing is drawn.
-        if (backgroundReduceRateX >= 0.999f || backgroundReduceRateY >= 0.999f)
+        // At a rate of one half or more the rect collapses, so nothing is drawn.
+        if (backgroundReduceRateX >= 0.5f || backgroundReduceRateY >= 0.5f)
         {
             vh.Clear();
             return;
