@@ -37,7 +37,6 @@ public class ItemEntry : BaseEntry {
 		} else {
 			this._available = true;
 		}
-		this._available = true;
 	}
 
 	public string Tab
