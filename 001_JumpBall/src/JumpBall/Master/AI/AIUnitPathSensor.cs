@@ -60,10 +60,10 @@ namespace JumpBall.Master.AI
             tilesShortestPathRecord.Clear();
             cost = 0;
 
-            var totalColCount = Math.Abs(sourceTile.Column - targetTile.Column);
-            var totalRowCount = Math.Abs(sourceTile.Row - targetTile.Row);
-            // The check multiplies the differences, not the inclusive tile counts, so a 1×40 strip
-            // passes with product 0 yet enqueues 40 tiles.
+            var totalColCount = Math.Abs(sourceTile.Column - targetTile.Column) + 1;
+            var totalRowCount = Math.Abs(sourceTile.Row - targetTile.Row) + 1;
+            // The check multiplies the inclusive tile counts, matching the number of tiles
+            // enqueued.
             if (totalRowCount * totalColCount > MAX_FIND_PATH_TILES_COUNT)
             {
                 throw new Exception("tiles count is bigger than MAX_FIND_PATH_TILES_COUNT: " + MAX_FIND_PATH_TILES_COUNT);
