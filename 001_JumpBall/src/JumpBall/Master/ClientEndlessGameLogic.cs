@@ -168,7 +168,7 @@ namespace JumpBall.Master
 			}
 			else
 			{
-				colorTemp = color;
+				colorTemp = GetAvailableColor (color);
 				
 				_isPlayersSetColor.Add (clientUserParticipant, true);
 			}
