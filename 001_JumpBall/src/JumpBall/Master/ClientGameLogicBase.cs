@@ -97,7 +97,8 @@ namespace JumpBall.Master
 				}
 			}
 		
-			_lastGeneratePlayerId = playerId;
+			if (playerId != 0)
+				_lastGeneratePlayerId = playerId;
 			
 			return playerId;
 		}
