@@ -77,13 +77,16 @@ namespace JumpBall.Master
 
         public void RPC(string methodName, IList<int> targetActorIds, params object[] parameters)
         {
-            if (targetActorIds.Contains(PhotonNetwork.player.ID))
+            foreach (int actorId in targetActorIds)
             {
-                _photonView.RPC(methodName, PhotonTargets.MasterClient, parameters);
-            }
-            else
-            {
-                Debug.LogError("Invalid ReceiverGroup target and cache");
+                if (actorId == PhotonNetwork.player.ID)
+                {
+                    _photonView.RPC(methodName, PhotonTargets.MasterClient, parameters);
+                }
+                else
+                {
+                    _photonView.RPC(methodName, Plugin.ActorIdPhotonPlayersDict[actorId], parameters);
+                }
             }
         }
 
