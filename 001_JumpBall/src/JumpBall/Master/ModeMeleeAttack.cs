@@ -94,6 +94,7 @@ namespace JumpBall.Master
             if (delayAttackTimer != null)
             {
                 Plugin.StopTimer(delayAttackTimer);
+                delayAttackTimer = null;
             }
         }
 
@@ -143,9 +144,12 @@ namespace JumpBall.Master
                     if (clientAIController.AIUnitSensorManager.AIUnitBallSensor.InAttactRange(targetBall.Position, out needAttackDistance))
                     {
                         mAttackDistance = needAttackDistance;
-                        // Each in-range pass starts a new timer without stopping the previous one,
-                        // so several attacks can be queued.
-                        delayAttackTimer = Plugin.CreateOneTimeTimer(delayAttack, getDifficultDodgeFreezeTime());
+                        // An in-range pass starts a timer only when none is pending,
+                        // so at most one attack is queued.
+                        if (delayAttackTimer == null)
+                        {
+                            delayAttackTimer = Plugin.CreateOneTimeTimer(delayAttack, getDifficultDodgeFreezeTime());
+                        }
                     }
                     else
                     {
@@ -202,7 +206,7 @@ namespace JumpBall.Master
                 x = targetBallPosition.x;
                 if (Mathf.Abs(z_distance) > Mathf.Min(clientAIController.clientAIParticipant.Level + 1, 7))
                 {
-                    if (x_distance > 0)
+                    if (z_distance > 0)
                     {
                         z = clientAIController.clientAIParticipant.Position.z + z_distance - Mathf.Min(clientAIController.clientAIParticipant.Level + 1, 7);
                     }
