@@ -130,9 +130,11 @@ namespace JumpBall.Master
             int needAttackDistance = 0;
             if (clientAIController.AIUnitSensorManager.AIUnitBallSensor.InAttactRange(_targetBall.Position, out needAttackDistance))
             {
-                // As in melee, each in-range pass schedules another timer without cancelling the
-                // last.
-                delayAttackTimer = Plugin.CreateOneTimeTimer(delayAttack, getDifficultDodgeFreezeTime());
+                // Only one timer is pending at a time; later in-range passes wait for it to fire.
+                if (delayAttackTimer == null)
+                {
+                    delayAttackTimer = Plugin.CreateOneTimeTimer(delayAttack, getDifficultDodgeFreezeTime());
+                }
             }
             else
             {
@@ -186,7 +188,7 @@ namespace JumpBall.Master
                 x = targetBallPosition.x;
                 if (Mathf.Abs(z_distance) > Mathf.Min(clientAIController.clientAIParticipant.Level + 1, 7))
                 {
-                    if (x_distance > 0)
+                    if (z_distance > 0)
                     {
                         z = clientAIController.clientAIParticipant.Position.z + z_distance - Mathf.Min(clientAIController.clientAIParticipant.Level + 1, 7);
                     }
