@@ -242,7 +242,10 @@ public class LoadingManagerFill : MonoBehaviour
 
         // The menu's "Main" group starts hidden so FadeOut can bring it in while the loading
         // canvas fades away.
-        cartoonMenuGroups.alpha = 0;
+        if (null != cartoonMenuGroups)
+        {
+            cartoonMenuGroups.alpha = 0;
+        }
 
         while (!CartoonMenuController.instance.isFirstUpdateCalled)
         {
