@@ -172,6 +172,7 @@ public class LocalMultiPlayPair : MonoBehaviour {
 
 		if(beijing_room_names.Count > 0){
 			requestRoomRegionCount++;
+			networkErrorCount++;
 			RequestRoomName (beijing_room_names, ServerRegion.Beijing);
 		}
 
@@ -233,34 +234,33 @@ public class LocalMultiPlayPair : MonoBehaviour {
 				OldestRoomName = room_name;
 				OldestRoomNameCreateTime = create_time;
 			}
+		}else{
+			networkErrorCount--;
+		}
 
-			// Join only when every region has answered.
-			if (requestRoomRegionCount == 0) {
-				CartoonMenuController.sRoomName = OldestRoomName;
+		// Join only when every region has answered.
+		if (requestRoomRegionCount == 0) {
+			if (networkErrorCount == 0) {
+				OnDisconnectAlert ();
+				return;
+			}
+			CartoonMenuController.sRoomName = OldestRoomName;
 
-				NetworkManager.Instance.fsmMain.FsmVariables.FindFsmString("Room Name").Value = OldestRoomName;
-				Debug.Log ("Found Local Game, Create One, name=" + OldestRoomName);
-				// Rebroadcast the chosen room's beacon so devices that scan later find that room.
-				// The split gives values[1] = major and values[2] = minor.
-				if (iBeaconManager.MyBeacon == null) {
+			NetworkManager.Instance.fsmMain.FsmVariables.FindFsmString("Room Name").Value = OldestRoomName;
+			Debug.Log ("Found Local Game, Create One, name=" + OldestRoomName);
+			// Rebroadcast the chosen room's beacon so devices that scan later find that room.
+			// The split gives values[1] = major and values[2] = minor.
+			if (iBeaconManager.MyBeacon == null) {
+				string[] values = OldestRoomName.Split ('_');
+				iBeaconManager.BroadcastIBeacon (int.Parse (values [1]), int.Parse (values [2]));
+			} else {
+				if (!OldestRoomName.Equals ("AR_" + iBeaconManager.MyBeacon.major + "_" + iBeaconManager.MyBeacon.minor)) {
 					string[] values = OldestRoomName.Split ('_');
 					iBeaconManager.BroadcastIBeacon (int.Parse (values [1]), int.Parse (values [2]));
-				} else {
-					if (!OldestRoomName.Equals ("AR_" + iBeaconManager.MyBeacon.major + "_" + iBeaconManager.MyBeacon.minor)) {
-						string[] values = OldestRoomName.Split ('_');
-						iBeaconManager.BroadcastIBeacon (int.Parse (values [1]), int.Parse (values [2]));
-					}
 				}
+			}
 
-				CartoonMenuController.instance.HeroDidPick (GameMode.Endless);
-			}
-		}else{
-			if (requestRoomRegionCount == 0) {
-				networkErrorCount--;
-				if (networkErrorCount == 0) {
-					OnDisconnectAlert ();
-				}
-			}
+			CartoonMenuController.instance.HeroDidPick (GameMode.Endless);
 		}
 	}
 
