@@ -448,6 +448,10 @@ public class NetworkManager : PunBehaviour
             fsmConnect.FsmVariables.GetFsmString("SelectedIP").Value = data.ValueAsObject()["domain"].ValueAsString();
             fsmConnect.SendEvent("IPSelected");
         }
+        else
+        {
+            UpdateDisconnectedPop();
+        }
     }
 
     //--------------------------------------
