@@ -4,7 +4,7 @@ public class PingBi {
     static string[] pingBiList;
     public static void InitWordList(TextAsset _pingBiText) {
         // There is one entry per line. Empty lines are skipped when matching.
-        pingBiList = _pingBiText.text.Split('\n');
+        pingBiList = _pingBiText.text.Split('\r', '\n');
     }
     /// <summary>
     /// Returns true when any entry appears anywhere in the word, ignoring case.
