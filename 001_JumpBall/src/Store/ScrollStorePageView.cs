@@ -382,6 +382,7 @@ namespace Store
             List<ItemEntry> entries = StoreSkinController.Instance.mSyrunEntries;
             if (idx >= entries.Count)
                 return;
+            mSkinId = entries[idx].Id;
             mSkinName.text = entries[idx].Name;
             mPrice.text = entries[idx].Price == 0 ? I18N.instance.getValue("^SKIN_FREE") : entries[idx].Price.ToString();
             mGemPrice.text = entries[idx].GemsPrice.ToString();
