@@ -637,6 +637,7 @@ public class TreasureController : MonoBehaviour
         Image image = m_background.AddComponent<Image>();
 
         Rect rect = new Rect(0, 0, tex.width, tex.height);
+        image.sprite = Sprite.Create(tex, rect, new Vector2(0.5f, 0.5f));
         image.color = image.color;
         image.canvasRenderer.SetAlpha(0f);
         image.CrossFadeAlpha(1f, 0.4f, false);
