@@ -60,6 +60,7 @@ public class UserManager : MonoBehaviour {
     private bool _isLoadCompleteBoardInfo;
 
     private bool isGetIpOK = false;
+    private int failedPingCount = 0;
     static object pingSyncLock = new object();
 
     private GameObject networkFailInfoObject = null;
@@ -293,11 +294,15 @@ public class UserManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// The reply is taken as a win whether isOK is true or false, so a failed ping can still select
-    /// its region.
+    /// Only a reply with isOK true is taken as a win, so a failed ping cannot select its region,
+    /// unless all four pings failed: then the last one still starts the user request.
     /// </summary>
     void OnReceiveSingaporeIp(bool isOK, LitJson.JsonData data, Dictionary<string, object> parameterPass)
     {
+        if (!isOK && ++failedPingCount < 4)
+        {
+            return;
+        }
         lock (pingSyncLock)
         {
             // Only the first ping reply may choose the region and call InitApi. Without this flag
@@ -317,6 +322,10 @@ public class UserManager : MonoBehaviour {
 
     void OnReceiveOregonIp(bool isOK, LitJson.JsonData data, Dictionary<string, object> parameterPass)
     {
+        if (!isOK && ++failedPingCount < 4)
+        {
+            return;
+        }
         lock (pingSyncLock)
         {
             if (isGetIpOK)
@@ -333,6 +342,10 @@ public class UserManager : MonoBehaviour {
 
 	void OnReceiveIrelandIp(bool isOK, LitJson.JsonData data, Dictionary<string, object> parameterPass)
 	{
+        if (!isOK && ++failedPingCount < 4)
+        {
+            return;
+        }
         lock (pingSyncLock)
         {
             if (isGetIpOK)
@@ -349,6 +362,10 @@ public class UserManager : MonoBehaviour {
 
     void OnReceiveBeijingIp(bool isOK, LitJson.JsonData data, Dictionary<string, object> parameterPass)
     {
+        if (!isOK && ++failedPingCount < 4)
+        {
+            return;
+        }
         lock (pingSyncLock)
         {
             if (isGetIpOK)
@@ -532,9 +549,9 @@ public class UserManager : MonoBehaviour {
         }
         else
         {
-            // This compares UserId only with the empty string, so a null UserId also takes the
-            // cached path. Otherwise creation is retried with no limit.
-            if (string.Empty != UserDao.Instance.UserId)
+            // A null or empty UserId does not take the cached path. Otherwise creation is
+            // retried with no limit.
+            if (!string.IsNullOrEmpty(UserDao.Instance.UserId))
             {
                 Debug.Log("CreateUserDelegateFromCache");
                 isLoadCompleteCreateOrPullUserInfo = true;
