@@ -32,8 +32,10 @@ namespace simpleWWW
                         if (_instance == null)
                             Debug.LogError("Problem during the creation of " + typeof(T).ToString());
                     }
-
-                    _instance.Init();
+                    else
+                    {
+                        _instance.Init();
+                    }
                 }
                 return _instance;
             }
