@@ -40,7 +40,9 @@ namespace simpleWWW
             if(request == null)
                 return false;
 
-            // Handlers are added on every call, so repeated calls add them again.
+            // Handlers are removed before being added, so repeated calls keep one subscription each.
+            request.eSuccess -= this.successHttp;
+            request.eFail -= this.failHttp;
             request.eSuccess += this.successHttp;
             request.eFail += this.failHttp;
 
