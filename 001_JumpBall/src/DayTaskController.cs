@@ -51,9 +51,13 @@ public class DayTaskController : MonoBehaviour
     {
         bool shouldShow = ADSABController.getInstance().shouldShowGameFreeMainAd();
         string saveDateStr = PlayerPrefs.GetString(LAST_FREE_GIFT_COOL_TIME, string.Empty);
-        // The expiry is written with DateTime.ToString and read back with DateTime.Parse, so both
-        // sides rely on the device's current culture format.
-        mExpireDate = string.IsNullOrEmpty(saveDateStr) ? DateTime.Now : DateTime.Parse(saveDateStr);
+        // The expiry is written with DateTime.ToString and read back with DateTime.TryParse, so both
+        // sides rely on the device's current culture format. A value that no longer parses counts
+        // as no saved expiry.
+        if (string.IsNullOrEmpty(saveDateStr) || !DateTime.TryParse(saveDateStr, out mExpireDate))
+        {
+            mExpireDate = DateTime.Now;
+        }
         int reqtimes = getDayFreeGiftReqTimes();
 
 
