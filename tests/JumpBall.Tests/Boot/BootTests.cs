@@ -23,9 +23,9 @@ namespace JumpBall.Tests.Boot
         static T Find<T>() where T : Object { return Object.FindObjectOfType<T>(); }
 
         /// <summary>A first run up to the nickname popup: the region popup answered with that server state.</summary>
-        static void ChooseRegion(int serverState)
+        static void ChooseRegion(int serverState, Action beforeHost = null)
         {
-            TestHost.Boot();
+            TestHost.Boot(beforeHost: beforeHost);
             TestHost.RunUntil(() => Find<RegionPopup>() != null, 20, "the region popup");
             TestHost.Tap("call RegionPopup.SwitchState " + serverState);
             TestHost.RunUntil(() => Find<YourNamePopup>() != null, 20, "the nickname popup");
@@ -52,9 +52,9 @@ namespace JumpBall.Tests.Boot
                 && !LoadingManagerFill.Instance.loadingCanvas.gameObject.activeInHierarchy;
         }
 
-        static void FirstRun(int serverState = 3, string name = "Ann")
+        static void FirstRun(int serverState = 3, string name = "Ann", Action beforeHost = null)
         {
-            ChooseRegion(serverState);
+            ChooseRegion(serverState, beforeHost);
             Nickname(name);
             TestHost.RunUntil(InMenu, 30, "the menu");
         }
@@ -180,6 +180,14 @@ namespace JumpBall.Tests.Boot
         }
 
         [Fact]
+        public void Downloads_AFailedDownload_TheLoadingStillEnds()
+        {
+            FirstRun(beforeHost: () => StandInServer.FailPaths.Add("/downloads/"));
+            var first = StandInServer.RemoteConfig["download_by_loading"].ValueAsArray()[0];
+            Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, first["local_path"].ValueAsString())));
+        }
+
+        [Fact]
         public void RegionChoice_IsSavedAndPicksTheThemeAndShard()
         {
             ChooseRegion(4);   // Europe
@@ -217,6 +225,21 @@ namespace JumpBall.Tests.Boot
             Assert.Equal("Ann", UserDao.Instance.UserName);
             Assert.Single(StandInServer.State["users"].ValueAsObject());
             Assert.Same(RestApi.RestApi.OregonInstance, RestApi.RestApi.Instance);   // (id - 10000) % 16 == 0
+        }
+
+        [Fact]
+        public void SignIn_FirstRunCreateFails_ItIsSentAgainUntilTheUserExists()
+        {
+            TestHost.Boot(beforeHost: () => StandInServer.FailPaths.Add("/users"));
+            TestHost.RunUntil(() => Find<RegionPopup>() != null, 20, "the region popup");
+            TestHost.Tap("call RegionPopup.SwitchState 3");
+            Engine.RunFor(2f);
+            Assert.Null(StandInServer.Record);
+            lock (StandInServer.FailPaths) StandInServer.FailPaths.Clear();
+            TestHost.RunUntil(() => Find<YourNamePopup>() != null, 20, "the nickname popup");
+            Nickname("Ann");
+            TestHost.RunUntil(InMenu, 30, "the menu");
+            Assert.Equal("Ann", UserDao.Instance.UserName);
         }
 
         [Fact]

@@ -123,6 +123,17 @@ namespace JumpBall.Tests.Rooms
         }
 
         [Fact]
+        public void JoinByCode_TheServerRefusesTheCode_TheLoadingGivesWayToTheDisconnectAlert()
+        {
+            ToMenu();
+            lock (GameServer.StandInServer.FailPaths) GameServer.StandInServer.FailPaths.Add("/photon-server/1.0/named-rooms/");
+            RoomPopup("ABCDE4");
+            TestHost.RunUntil(() => Find<DisNetworkPopup>() != null, 10, "the disconnect alert");
+            Assert.Null(Find<LoadingPopup>());
+            Assert.Null(PhotonNetwork.room);
+        }
+
+        [Fact]
         public void Invite_SharesTheCodeNativelyAndOnFacebook()
         {
             ToMenu();
