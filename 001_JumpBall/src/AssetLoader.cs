@@ -280,24 +280,33 @@ public class AssetLoader : MonoBehaviour
 
         AssetBundleManager.LoadAssetBundle(bundleNameMapInfo, false);
         string error = string.Empty;
-		// Polls every 0.2 s until all four bundles report loaded. A bundle that keeps failing logs
-		// its error each time and stalls startup forever.
+		// Polls every 0.2 s until all four bundles report loaded. A bundle that failed logs its
+		// error and is asked for again.
 		while (true) {
 			assetBundleAudio = AssetBundleManager.GetLoadedAssetBundle (bundleNameAudio, out error);
-			if (error != null)
+			if (error != null) {
 				Debug.LogError (error);
+				AssetBundleManager.LoadAssetBundle (bundleNameAudio, false);
+			}
 
 			assetBundleUISprite = AssetBundleManager.GetLoadedAssetBundle (bundleNameUISprite, out error);
-			if (error != null)
+			if (error != null) {
 				Debug.LogError (error);
+				AssetBundleManager.LoadAssetBundle (bundleNameUISprite, false);
+			}
 
 			assetBundleTexture = AssetBundleManager.GetLoadedAssetBundle (bundleNameTexture, out error);
-			if (error != null)
+			if (error != null) {
 				Debug.LogError (error);
+				AssetBundleManager.LoadAssetBundle (bundleNameTexture, false);
+			}
 
             assetBundleMapInfo = AssetBundleManager.GetLoadedAssetBundle(bundleNameMapInfo, out error);
             if (error != null)
+            {
                 Debug.LogError(error);
+                AssetBundleManager.LoadAssetBundle(bundleNameMapInfo, false);
+            }
 
             if (assetBundleAudio != null && assetBundleUISprite != null && assetBundleTexture != null && assetBundleMapInfo != null)
                 break;

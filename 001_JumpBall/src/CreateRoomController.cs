@@ -158,9 +158,9 @@ public class CreateRoomController : MonoBehaviour {
 	
 	void UpdateScrollViewContentHeight() {
 		RectTransform rectT = ScrollViewContent.GetComponent<RectTransform>();
-		// Height for rows of two cells, 112 tall with 15 gaps, counting the extra add slot; e.g. 3
-		// players plus 0 last gives 4 cells, 2 rows, 2*112+1*15 = 239.
-		rectT.sizeDelta = new Vector2(rectT.sizeDelta.x, ((players.Count+lastPlayers.Count+1)/2)*112+((players.Count+lastPlayers.Count+1)/2-1)*15);
+		// Height for rows of two cells, 112 tall with 15 gaps, counting the extra add slot, a half
+		// row rounded up; e.g. 2 players plus 0 last gives 3 cells, 2 rows, 2*112+1*15 = 239.
+		rectT.sizeDelta = new Vector2(rectT.sizeDelta.x, ((players.Count+lastPlayers.Count+2)/2)*112+((players.Count+lastPlayers.Count+2)/2-1)*15);
 	}
 
 	void UpdatePlayerUIPosition() {

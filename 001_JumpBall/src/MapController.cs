@@ -120,12 +120,12 @@ public class MapController : MonoBehaviour
         float mapHightHalf = GameController.Instance.MapGenerator.MapSize.y / 2;
         if (pos.x <= -mapWidthHalf ||
             pos.x >= mapWidthHalf ||
-            pos.y <= -mapHightHalf ||
-            pos.y >= mapHightHalf)
+            pos.z <= -mapHightHalf ||
+            pos.z >= mapHightHalf)
         {
-            return false;
+            return true;
         }
-        return true;
+        return false;
     }
 
     /// <summary>

@@ -17,6 +17,7 @@ namespace JumpBall.Tests.Boot
         public override void Dispose()
         {
             Environment.SetEnvironmentVariable("UNITY_APP_VERSION", null);
+            Environment.SetEnvironmentVariable("JUMPBALL_DATA", null);
             base.Dispose();
         }
 
@@ -159,6 +160,21 @@ namespace JumpBall.Tests.Boot
             Assert.True(PingBi.IsPingbi(badWord));
             Assert.False(PingBi.IsPingbi("Ann"));
             Assert.NotEmpty(JumpBall.Master.DynamicInfoUtility.RandomMapColors());
+        }
+
+        [Fact]
+        public void Bundles_OneFailsToDownload_ItIsAskedForAgainAndTheLoadingEnds()
+        {
+            string data = Engine.DataFolder, copy = Directory.CreateTempSubdirectory("jumpball-data-").FullName;
+            foreach (var dir in Directory.GetDirectories(data, "*", SearchOption.AllDirectories)) Directory.CreateDirectory(dir.Replace(data, copy));
+            foreach (var file in Directory.GetFiles(data, "*", SearchOption.AllDirectories)) File.Copy(file, file.Replace(data, copy));
+            string texture = Path.Combine(copy, "AssetBundles", "texture"), away = Path.Combine(copy, "texture");
+            Directory.Move(texture, away);
+            ChooseRegion(3, () => Environment.SetEnvironmentVariable("JUMPBALL_DATA", copy));
+            TestHost.RunUntil(() => Log.Contains("Failed downloading bundle texture"), 10, "the failed bundle");
+            Directory.Move(away, texture);   // the network back
+            Nickname("Ann");
+            TestHost.RunUntil(InMenu, 30, "the menu");
         }
 
         [Fact]

@@ -54,6 +54,7 @@ namespace JumpBall.Tests.Match
             Place(ServerMe, -20.6f, 0);
             Assert.Equal(ServerMe.BallStateMachine.DeadState, ServerMe.BallStateMachine.ActiveState);
             Assert.All(cross, t => { Assert.Null(t.Owner); Assert.Equal(0, t.Color); });
+            Assert.DoesNotContain(Server.ColorsTiles.Values, colour => colour.Overlaps(cross));   // no colour's list keeps them
             Assert.Equal(0, shown(arm(-7)).Color);
         }
 
@@ -193,7 +194,7 @@ namespace JumpBall.Tests.Match
             Assert.Equal(atCap ? SkinDao.Instance.MaxCoinsOneDay : coins, UserDao.Instance.LimitingCoinsGainedLastDay);
         }
 
-        // Each bot runs its best-scoring mode (if any scores 0 or more); a bean beside an idle bot gets eaten.
+        // Each bot runs its best-scoring mode (if any scores 0 or more); it looks r tiles around; a bean beside an idle bot gets eaten.
         [Fact]
         public void BotsRunTheirBestScoringMode()
         {
@@ -213,6 +214,9 @@ namespace JumpBall.Tests.Match
             var bot0 = Bots(1)[0];
             bot0.ClientAIController._isActionable = true;
             Place(bot0, 0.5f, 0);
+            int blank, own, other;
+            bot0.ClientAIController.AIUnitSensorManager.AIUnitTileSensor.GetNearByTilesColorCount(out blank, out own, out other, 2);
+            Assert.Equal(25, blank + own + other);   // a bot looking 2 tiles around sees 5 x 5
             Server.ClientPickUpController.GeneratePickUp(Tile(1.5f, 0), 30);
             int before = bot0.PickUpValue;
             TestHost.RunUntil(() => bot0.PickUpValue > before, 5, "the bot eating the bean");

@@ -383,6 +383,7 @@ namespace JumpBall.Tests.Rooms
             Assert.Equal(CartoonMenuController.sName, cells[0].NickName.text);
             Assert.Equal("Annie", cells[1].NickName.text);
             Assert.Equal(Color.gray, cells[1].GetComponent<Image>().color);
+            Assert.Equal(2 * 112 + 15, Lobby.ScrollViewContent.GetComponent<RectTransform>().sizeDelta.y);   // two cells and "+": two rows
             Assert.Empty(CreateRoomManager.instance.lastPlayers);
         }
     }

@@ -608,7 +608,7 @@ namespace JumpBall.Master
                     isIn = true;
                     for (int i = 0; i < Mathf.Abs(checkTileIndex / mapSizeY - centerTileIndex / mapSizeY) - Mathf.Abs((checkTileIndex % mapSizeY - centerTileIndex % mapSizeY)); i++)
                     {
-                        isIn = !IsTileBlocked(checkTileIndex - i * mapSizeY);
+                        isIn = !IsTileBlocked(checkTileIndex + i * mapSizeY);
                         if (!isIn)
                         {
                             break;
@@ -621,7 +621,7 @@ namespace JumpBall.Master
                     isIn = true;
                     for (int i = Mathf.Abs(centerTileIndex / mapSizeY - checkTileIndex / mapSizeY) - Mathf.Abs((centerTileIndex % mapSizeY - checkTileIndex % mapSizeY)) - 1; i >= 0; i--)
                     {
-                        isIn = !IsTileBlocked(checkTileIndex + i * mapSizeY);
+                        isIn = !IsTileBlocked(checkTileIndex - i * mapSizeY);
                         if (!isIn)
                         {
                             break;
@@ -776,7 +776,7 @@ namespace JumpBall.Master
             output.Add(startTile);
             if (radius == 0)
                 return;
-            for (int i = 0; i < radius; i++)
+            for (int i = 0; i <= radius; i++)
             {
                 for (int dic = 1; dic <= 4; dic++)
                 {

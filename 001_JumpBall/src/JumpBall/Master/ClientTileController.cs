@@ -76,12 +76,12 @@ namespace JumpBall.Master
         {
             if (fallTile != this)
 			    CheckAndGeneratePickUp (Color, targetColor);
-            Color = targetColor;
             if (Owner != null)
             {
                 Owner.RemoveTile(this);
             }
             ChangeOwner(killer);
+            Color = targetColor;
             killer.AddTile(this);
         }
 
